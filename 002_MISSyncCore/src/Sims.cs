@@ -9,6 +9,7 @@ using MISSyncCore;
 using MISSyncCore.TALVORIA;
 using MISSyncCore.SecWS;
 using MISSyncCore.AttWS;
+using WS = MISSyncCore.TALVORIA.ImportMethods;
 
 namespace MISSyncCore
 {

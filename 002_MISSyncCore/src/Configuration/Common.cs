@@ -132,4 +132,57 @@ namespace MISSyncCore.Configuration
 		public int		cashCafeteriaID;
 		public string	cashCafeteriaName;
 	}
+
+	/// <summary>
+	/// How a mapping opens its data file; config.xml stores the value's name.
+	/// </summary>
+	public enum importType
+	{
+		xml,
+		csv,
+		xls,
+		other
+	}
+
+	public struct webServiceCedentials
+	{
+		public string username;
+		public string password;
+		public string orgid;
+		public string notifyEmail;
+		public bool autoEmail;
+		public bool manualEmail;
+		public proxyCredentials proxySettings;
+	}
+
+	public struct proxyCredentials
+	{
+		public bool useProxy;
+		public bool useIESettings;
+		public string proxyUsername;
+		public string proxyPassword;
+		public string proxyAddress;
+		public string proxyPort;
+	}
+
+	public struct StaffAttendanceMapping
+	{
+		public int		staffMealID;
+		public string	staffMealName;
+		public int		staffFreeMealID;
+		public string	staffFreeMealName;
+	}
+
+	/// <summary>
+	/// What Sims.TestSimsConnection found.
+	/// </summary>
+	public enum simsConnectionTestResults
+	{
+		loginSuccessful,
+		badSimsPath,
+		platformNotSupported,
+		trustedAuthenticationNotAccepted,
+		badUsernameOrPassword,
+		unknownFailure
+	}
 }

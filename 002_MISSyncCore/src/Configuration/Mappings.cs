@@ -192,9 +192,9 @@ namespace MISSyncCore.Configuration
                     currentMappedField.name = mapNodeChildren.Item(i).Attributes["name"].Value;
                     if (mapNodeChildren.Item(i).Attributes["required"] != null)
                     {
-                        // Only the exact lowercase text "true" counts. SaveMappedField writes
-                        // bool.ToString(), which gives "True", so that value reads back as false.
-                        currentMappedField.required = mapNodeChildren.Item(i).Attributes["required"].Value == "true";
+                        // SaveMappedField writes bool.ToString(), which gives "True", so the text
+                        // is compared without regard to case.
+                        currentMappedField.required = mapNodeChildren.Item(i).Attributes["required"].Value.ToLower() == "true";
                     }
                     else currentMappedField.required = false;
                     XmlNodeList fieldChildren = mapNodeChildren.Item(i).ChildNodes;

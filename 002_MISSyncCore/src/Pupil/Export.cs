@@ -296,7 +296,7 @@ namespace MISSyncCore.Pupil {
                     // list leaves it out.
                     if (rowData.ppPhoneNumbers != null) {
                         XmlElement telephones = xmldoc.CreateElement("", "Telephones", "");
-                        foreach (var phone in rowData.ppPhoneNumbers) {
+                        foreach (SimsPhonesImport.PhoneRecord phone in rowData.ppPhoneNumbers) {
                             XmlElement pupilTelephone = xmldoc.CreateElement("", "pupiltelephone", "");
 
                             XmlElement main = xmldoc.CreateElement("", "main", "");
@@ -324,7 +324,7 @@ namespace MISSyncCore.Pupil {
                         XmlElement contactlist = xmldoc.CreateElement("", "ContactList", "");
 
                         if (rowData.ppParentDetails.Count > 0) {
-                            foreach (var parent in rowData.ppParentDetails) {
+                            foreach (Parents.Import.ParentRecord parent in rowData.ppParentDetails) {
                                 XmlElement contact = xmldoc.CreateElement("", "contact", "");
 
                                 XmlElement id = xmldoc.CreateElement("", "id", "");

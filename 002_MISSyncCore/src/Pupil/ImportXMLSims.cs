@@ -112,7 +112,7 @@ namespace MISSyncCore.Pupil {
 		}
 		public override void MergeContactDetails() { 
 			// No parent data is fetched when contact e-mail is excluded from export.
-			if(Mappings.GetExclusions().ppContactEmail.excludeFromExport) {
+			if(Mappings.GetExclusions(colMap).ppContactEmail.excludeFromExport) {
 				return;
 			}
 			try {
