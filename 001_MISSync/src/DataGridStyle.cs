@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Collections;
 using System.Xml.Serialization;
 using MISSync.UIBits;
-using MISSync.UIBits.AttendanceControl;
+using static MISSync.UIBits.AttendanceControl;
 using MISSyncCore;
 using MISSyncCore.Configuration;
 

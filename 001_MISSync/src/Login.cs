@@ -328,13 +328,12 @@ namespace MISSync
 			if (serverAddressOverride != null && serverAddressOverride != "")
 				this.Text = "Login - TEST MODE";
 
-			// Replaces the designer items with a data-bound list offering only SIMS and Other,
-			// which maps to Generic.
+			// Replaces the designer items with a data-bound list offering only SIMS and Other.
 			misSystemSelection.Items.Clear();
 
 			ArrayList misList = new ArrayList();
 			misList.Add(new ListItem(MisSystems.SIMS.ToString(), Convert.ToInt32(MisSystems.SIMS).ToString()));
-			misList.Add(new ListItem("Other", Convert.ToInt32(MisSystems.Generic).ToString()));
+			misList.Add(new ListItem("Other", Convert.ToInt32(MisSystems.Other).ToString()));
 
 			misSystemSelection.DataSource = misList;
 			misSystemSelection.DisplayMember = "Text";

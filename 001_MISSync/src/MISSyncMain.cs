@@ -436,23 +436,23 @@ namespace MISSync
                     }
                 }
 
-                LogFile.AddLog("Starting MIS:Sync " + Constants.MISSyncClientVerion.ToString(), LogFile.LogLevel.DebugMessage);
-                LogFile.AddLog("ServerURL is " + Constants.wsurl, LogFile.LogLevel.DebugMessage);
-                LogFile.AddLog("Config location is " + Constants.AppDataFilesLocation, LogFile.LogLevel.DebugMessage);
-                LogFile.AddLog("Executing Framework is " + Environment.Version.ToString(), LogFile.LogLevel.DebugMessage);
+                LogFile.AddLog("Starting MIS:Sync " + Constants.MISSyncClientVerion.ToString(), LogFile.LogLevel.Info);
+                LogFile.AddLog("ServerURL is " + Constants.wsurl, LogFile.LogLevel.Info);
+                LogFile.AddLog("Config location is " + Constants.AppDataFilesLocation, LogFile.LogLevel.Info);
+                LogFile.AddLog("Executing Framework is " + Environment.Version.ToString(), LogFile.LogLevel.Info);
 
                 string regKey = @"SOFTWARE\Microsoft\NET Framework Setup\NDP";
-                LogFile.AddLog("From the installed frameworks", LogFile.LogLevel.DebugMessage);
+                LogFile.AddLog("From the installed frameworks", LogFile.LogLevel.Info);
                 RegistryKey root = Registry.LocalMachine.OpenSubKey(regKey);
                 if (root != null)
                 {
                     foreach (string name in root.GetSubKeyNames())
                     {
                         RegistryKey key = Registry.LocalMachine.OpenSubKey(regKey + "\\" + name);
-                        LogFile.AddLog(name, LogFile.LogLevel.DebugMessage);
+                        LogFile.AddLog(name, LogFile.LogLevel.Info);
                     }
                 } else
-                    LogFile.AddLog("???", LogFile.LogLevel.DebugMessage);
+                    LogFile.AddLog("???", LogFile.LogLevel.Info);
 
 
                 /* Check the existence of all files required by MISSync, bail if something is missing */
@@ -522,9 +522,9 @@ namespace MISSync
                 if (NonSimsRun && mappingName != "" && importFileName != "")
                 {
                     // file import and upload
-                    if ((Security.MisAllowance & MisAllowed.PupilExport) == 0)
+                    if ((Security.ModuleAllowance & ModuleIds.AttendanceImport) == 0)
                         return;
-                    Mapping mapping = null;
+                    Mapping mapping;
 
                     try
                     {
@@ -538,12 +538,12 @@ namespace MISSync
                     }
 
                     Import import;
-                    if (mapping.openAs == importType.XML)
+                    if (mapping.openAs == importType.xml)
                         import = new ImportXMLFile(mapping, importFileName, true);
-                    else if (mapping.openAs == importType.odbcCSV)
+                    else if (mapping.openAs == importType.csv)
                         import = new ImportODBCCSV(mapping, importFileName, true);
-                    else if (mapping.openAs == importType.odbcXLS)
-                        import = new ImportODBCXLS(mapping, importFileName, "$Sheet1", true);
+                    else if (mapping.openAs == importType.xls)
+                        import = new ImportODBCXLS(mapping, importFileName, "Sheet1$", true);
                     else
                         throw new ApplicationException("Import type not supported by gui-less uploads.");
 
@@ -563,7 +563,7 @@ namespace MISSync
                 if (SimsRun) 
                 {
                     // check allowance
-                    if ((Security.MisAllowance & MisAllowed.PupilImport) == 0)
+                    if ((Security.ModuleAllowance & ModuleIds.RollImport) == 0)
                         return;
                     string mappingToUse = "";
                     // The SIMS report is refreshed before its settings are read, so the report
@@ -614,7 +614,7 @@ namespace MISSync
                         throw new ApplicationException("Bad config file");
                     }
                 }
-                LogFile.AddLog("Finishing MIS:Sync commandline processor", LogFile.LogLevel.DebugMessage);
+                LogFile.AddLog("Finishing MIS:Sync commandline processor", LogFile.LogLevel.Info);
             }
 
             // Unattended runs stop here after logging and never start the message loop.
@@ -648,7 +648,7 @@ namespace MISSync
             }
             finally
             {
-                LogFile.AddLog("Finishing MIS:Sync GUI", LogFile.LogLevel.DebugMessage);
+                LogFile.AddLog("Finishing MIS:Sync GUI", LogFile.LogLevel.Info);
             }
         }
 
@@ -658,7 +658,7 @@ namespace MISSync
             // path can be tested.
             if (crashTest == true)
             {
-                LogFile.AddLog("Crash test command line was used, dummy exception message should follow.", LogFile.LogLevel.DebugMessage);
+                LogFile.AddLog("Crash test command line was used, dummy exception message should follow.", LogFile.LogLevel.Info);
                 throw new Exception("CRASH TEST");
             }
 
@@ -921,11 +921,11 @@ namespace MISSync
             windowMenuItem.Enabled = true;
             logFilesMenuItem.Enabled = true;
 
-            MisAllowed mAllowance = Security.ModuleAllowance;
+            ModuleIds mAllowance = Security.ModuleAllowance;
 
             // Rights are bit flags, so each test masks one flag. Export rights enable attendance,
             // and import rights enable data updates and management.
-            if ((Security.ModuleAllowance & MisAllowed.PupilExport) > 0)
+            if ((Security.ModuleAllowance & ModuleIds.AttendanceImport) > 0)
             {
                 /* Manual  */
                 pupilsMenuItem.Enabled = true;
@@ -933,18 +933,18 @@ namespace MISSync
                 staffMenuItem.Enabled = true;
                 staffAttendanceMenuItem.Enabled = true;
             }
-            if ((Security.ModuleAllowance & MisAllowed.PupilImport) > 0)
+            if ((Security.ModuleAllowance & ModuleIds.RollImport) > 0)
             {
                 pupilsMenuItem.Enabled = true;
                 pupilManualUpdateMenuItem.Enabled = true;
                 // Auto update is offered only for SIMS and only when the login is not local.
-                if ((Security.MisSelection == MisSystems.Sims) && (Security.LoginIsLocal == false))
+                if ((Security.MisSelection == MisSystems.SIMS) && (Security.LoginIsLocal == false))
                 {
                     pupilAutoUpdateMenuItem.Enabled = true;
                 }
 
                 // Creating mappings is available only when the data source is an ODBC database.
-                if (Security.MisSelection == MisSystems.odbcDB)
+                if (Security.MisSelection == MisSystems.Other)
                 {
                     createMappingMenuItem.Enabled = true;
                 }
@@ -956,11 +956,11 @@ namespace MISSync
                 othersManageMenuItem.Enabled = true;
             }
 
-            if ((Security.ModuleAllowance & MisAllowed.PreadImport) > 0)
+            if ((Security.ModuleAllowance & ModuleIds.PreadImport) > 0)
             {
                 preadsMenuItem.Enabled = true;
                 preadsManualUpdateMenuItem.Enabled = true;
-                if ((Security.MisSelection == MisSystems.Sims) && (Security.LoginIsLocal == false))
+                if ((Security.MisSelection == MisSystems.SIMS) && (Security.LoginIsLocal == false))
                 {
                     preadsAutoUpdateMenuItem.Enabled = true;
                 }

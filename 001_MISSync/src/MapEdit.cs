@@ -1012,7 +1012,7 @@ namespace MISSync
             if (csvOption.Checked)
             {
                 mapping.mappingExt = ".csv";
-                mapping.openAs = importType.CSV;
+                mapping.openAs = importType.csv;
                 // The separator is matched on the combo box text, not its index, so typed text
                 // other than the three listed names is refused and the label is shown in red.
                 switch (separatorSelection.Text)
@@ -1036,7 +1036,7 @@ namespace MISSync
             if (xmlOption.Checked)
             {
                 mapping.mappingExt = ".xml";
-                mapping.openAs = importType.XML;
+                mapping.openAs = importType.xml;
                 // A missing XML tag name only turns its label red and does not stop the method,
                 // unlike the file and map name checks, so the mapping goes on without xmlDocTag or
                 // xmlRecTag being set.
@@ -1053,13 +1053,13 @@ namespace MISSync
 
             if (excelOption.Checked)
             {
-                mapping.openAs = importType.XLS;
+                mapping.openAs = importType.xls;
                 mapping.mappingExt = ".xls";
             }
 
             if (otherOption.Checked)
             {
-                mapping.openAs = importType.Other;
+                mapping.openAs = importType.other;
                 mapping.mappingExt = ".*";
             }
 
@@ -1074,13 +1074,13 @@ namespace MISSync
             // same is true for Other.
             switch (mapping.openAs)
             {
-                case importType.CSV:
+                case importType.csv:
                     columnNames = new ImportODBCCSV(mapping, fileName, true).GetColumnHeadings();
                     break;
-                case importType.XML:
+                case importType.xml:
                     columnNames = new ImportXMLFile(mapping, fileName, true).GetColumnHeadings();
                     break;
-                case importType.Other:
+                case importType.other:
                     break;
             }
             fileFieldsList.Items.Clear();

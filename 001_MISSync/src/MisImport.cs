@@ -174,7 +174,7 @@ namespace MISSync
             this.importTabs.Size = new System.Drawing.Size(720, 264);
             this.importTabs.TabIndex = 0;
             this.importTabs.SelectedIndexChanged += new System.EventHandler(this.importTabs_SelectedIndexChanged);
-			if (Security.MisSelection == MisSystems.WONDE)
+			if (Security.MisSelection == MisSystems.Other)
 			{
 				this.importTabs.Location = new System.Drawing.Point(8, 88);
 			}
@@ -395,7 +395,7 @@ namespace MISSync
 			uploadButton.Enabled = false;
 			// For WONDE the form is file-driven: it uses a mapping and input file, and Refresh
 			// stays disabled until a file import is wired to it.
-			if (Security.MisSelection == MisSystems.WONDE)
+			if (Security.MisSelection == MisSystems.Other)
 			{
 				// show the appropriate controls (the import controls - combo box labels mapping, input field and buttons)
 				mappingSelection.Visible = true;
@@ -426,7 +426,7 @@ namespace MISSync
 				// A bad SIMS username or password gets one chance to be corrected in a dialog. If
 				// the update fails, the form stays open showing only the message and runs no
 				// import.
-				if (res == simsConnectionTestResults.localDbError_InvalidUsernameOrPassword)
+				if (res == simsConnectionTestResults.badUsernameOrPassword)
 				{
 					// prompt for new credentials
 					SimsUserNameRequester sr = new SimsUserNameRequester();
@@ -438,19 +438,19 @@ namespace MISSync
 						return;
 					}
 				}
-				else if (res != simsConnectionTestResults.success)
+				else if (res != simsConnectionTestResults.loginSuccessful)
 				{
 					importTabs.SelectedIndex = 1;
 					// Every non-success connection result ends Load early, so an automatic upload
 					// is silently skipped when SIMS cannot be reached.
 					switch (res)
 					{
-						case simsConnectionTestResults.simsNotFound:
+						case simsConnectionTestResults.badSimsPath:
 							cmessagesRichTextBox.Text = "MIS:Sync is unable to locate SIMS" + Environment.NewLine + "Please do the following:" + Environment.NewLine +
 								"Click 	Tools" + Environment.NewLine + "Click 	Settings" + Environment.NewLine + "Click 	SIMS" + Environment.NewLine +
 								"Next, 	Check your SIMS location is set; click the yellow folder if you’d like MIS:Sync to find this for you";
 							return;
-						case simsConnectionTestResults.odbcError:
+						case simsConnectionTestResults.trustedAuthenticationNotAccepted:
 							cmessagesRichTextBox.Text = "Unable connect to SIMS with your trusted login.";
 							return;
 						default:
@@ -521,7 +521,7 @@ namespace MISSync
 		private void refreshButton_Click(object sender, EventArgs e)
 		{
 			// if Wonde then this button should just call the import event handler
-			if (Security.MisSelection == MisSystems.WONDE)
+			if (Security.MisSelection == MisSystems.Other)
 			{
 				// For WONDE, Refresh is the same as Import, including the file and mapping checks.
 				importButton_Click(sender, e);
@@ -588,7 +588,7 @@ namespace MISSync
 			// ".xls" file under a CSV mapping is read as Excel. The test is "> 0" on the extension
 			// string, which includes its leading dot, so "xls" or "csv" can only match after that
 			// dot.
-			if (mapType == importType.ODBCCSVFile || mapType == importType.ODBCXLSFile)
+			if (mapType == importType.csv || mapType == importType.xls)
 			{
 				// the extension might be more reliable than the map setting
 				if (Path.GetExtension(fileName).IndexOf("xls", StringComparison.InvariantCultureIgnoreCase) > 0)
@@ -600,11 +600,11 @@ namespace MISSync
 			// If all else fails then use the mapping used
 			switch (mapType)
 			{
-				case importType.ODBCCSVFile:
+				case importType.csv:
 					return ImportFileType.csv;
-				case importType.ODBCXLSFile:
+				case importType.xls:
 					return ImportFileType.excel;
-				case importType.XMLFile:
+				case importType.xml:
 					return ImportFileType.xml;
 				default:
 					return ImportFileType.other;
@@ -618,7 +618,7 @@ namespace MISSync
 			int step = 0;
 			string caption = "";
 
-			LogFile.AddLog("Import Log");
+			LogFile.AddLog("Import Log", LogFile.LogLevel.Info);
 			UpdateProgressRange(0, 100);
 			UpdateProgressBar(step, caption);
 
@@ -628,7 +628,7 @@ namespace MISSync
 			try
 			{
 				Cursor = Cursors.WaitCursor;
-				if (Security.MisSelection == MisSystems.WONDE)
+				if (Security.MisSelection == MisSystems.Other)
 				{
 					caption = "Importing";
 					UpdateProgressBar(step, caption);
@@ -673,7 +673,7 @@ namespace MISSync
 					// read-only below.
 					resultsDataGrid.ReadOnly = false;
 				}
-				else if (Security.MisSelection == MisSystems.Sims)
+				else if (Security.MisSelection == MisSystems.SIMS)
 				{
 					caption = "Importing from SIMS";
 					UpdateProgressBar(step, caption);
@@ -730,7 +730,7 @@ namespace MISSync
 						else
 						{
 							tryAgain = false;
-							LogFile.AddLog(ex.Message, LogFile.LogLevel.ERROR);
+							LogFile.AddLog(ex.Message, LogFile.LogLevel.Error);
 						}
 					}
 					catch
@@ -799,7 +799,7 @@ namespace MISSync
 				if (automaticUpload && !autoUploaded)
 				{
 					feedback.AddText("automatic upload was not done because of the following error");
-					LogFile.AddLog("automatic upload was not done because of the following error");
+					LogFile.AddLog("automatic upload was not done because of the following error", LogFile.LogLevel.Info);
 				}
 
 				feedback.AddText(appErr.Message);
@@ -811,7 +811,7 @@ namespace MISSync
 				if (automaticUpload && !autoUploaded)
 				{
 					feedback.AddText("automatic upload was not done because of the following error");
-					LogFile.AddLog("automatic upload was not done because of the following error");
+					LogFile.AddLog("automatic upload was not done because of the following error", LogFile.LogLevel.Info);
 				}
 
 				feedback.AddText("An error forced the import to abort.");
@@ -830,10 +830,10 @@ namespace MISSync
 				updateSaveButtonEnabled(true);
 				updateUploadButtonEnabled(!Security.LoginIsLocal);
 
-				LogFile.AddLog("Import run completed, Listing import log -----------");
+				LogFile.AddLog("Import run completed, Listing import log -----------", LogFile.LogLevel.Info);
 				foreach (string s in feedback.PlainText)
-					LogFile.AddLog(s);
-				LogFile.AddLog("completed. -----------");
+					LogFile.AddLog(s, LogFile.LogLevel.Info);
+				LogFile.AddLog("completed. -----------", LogFile.LogLevel.Info);
 			}
 		}
 
@@ -845,7 +845,7 @@ namespace MISSync
 			try
 			{
 				Cursor = Cursors.WaitCursor;
-				LogFile.AddLog("Upload log");
+				LogFile.AddLog("Upload log", LogFile.LogLevel.Info);
 
 				UpdateProgressRange(0, 100);
 				step = 0;
@@ -901,7 +901,7 @@ namespace MISSync
 
 		private void Save()
 		{
-			LogFile.AddLog("Export log");
+			LogFile.AddLog("Export log", LogFile.LogLevel.Info);
 
 			string saveFileName = "";
 			try

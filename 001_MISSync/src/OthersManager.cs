@@ -6,6 +6,10 @@ using System.Windows.Forms;
 using MISSyncCore.Configuration;
 using MISSyncCore.Pupil;
 using MISSyncCore.Others;
+using Import = MISSyncCore.Others.Import;
+using Export = MISSyncCore.Others.Export;
+using ExportToFile = MISSyncCore.Others.ExportToFile;
+using ExportToWeb = MISSyncCore.Others.ExportToWeb;
 
 namespace MISSync
 {
@@ -491,7 +495,7 @@ namespace MISSync
 						this.Cursor = Cursors.WaitCursor;
 					}
 					// Get username for email contact
-					WSCredentials	ws = Security.GetWebServiceCredentials();
+					webServiceCedentials	ws = Security.GetWebServiceCredentials();
 					Export exw = new ExportToWeb(ws.manualEmail, ims.OtherList);
 					exw.ExportResults = this.feedback;
 					exw.ExportTo();

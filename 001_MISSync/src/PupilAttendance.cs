@@ -103,7 +103,7 @@ namespace MISSync
 					, "SIMS has not been configurated.", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				this.attendanceControl.DisableSIMS();
 			}
-			this.attendanceControl.MyDinerType = DinerTypes.Table;
+			this.attendanceControl.MyDinerType = MISSyncCore.Attendance.DinerTypes.Pupil;
 		}
 
 		private void attendanceControl_Load(object sender, System.EventArgs e)

@@ -373,7 +373,7 @@ namespace MISSync
 
             // The records-system check runs only when SIMS is the selected system; other systems
             // add nothing to the box.
-            if (MISSyncCore.Configuration.Security.MisSelection == MISSyncCore.Configuration.MisSystems.Sims)
+            if (MISSyncCore.Configuration.Security.MisSelection == MISSyncCore.Configuration.MisSystems.SIMS)
             {
                 // Under a local login the SIMS test is skipped and a note is shown instead.
                 if (!MISSyncCore.Configuration.Security.LoginIsLocal)
@@ -382,19 +382,19 @@ namespace MISSync
                     MISSyncCore.Configuration.simsCredentials simsValues = MISSyncCore.Configuration.Sims.GetSimsCredentials();
                     MISSyncCore.Configuration.simsConnectionTestResults testResult = MISSyncCore.Configuration.Sims.TestSimsConnection(simsValues.username, simsValues.password, simsValues.installationPath, simsValues.useTrustedLogin, simsValues.serverName, simsValues.databaseName);
 
-                    if (testResult == MISSyncCore.Configuration.simsConnectionTestResults.LoggedIn)
+                    if (testResult == MISSyncCore.Configuration.simsConnectionTestResults.loginSuccessful)
                     {
                         connectionTestTextBox.Text += "\r\n\r\nSuccessfully connected to SIMS with your current settings";
                     }
-                    else if (testResult == MISSyncCore.Configuration.simsConnectionTestResults.WrongPassword)
+                    else if (testResult == MISSyncCore.Configuration.simsConnectionTestResults.badUsernameOrPassword)
                     {
                         connectionTestTextBox.Text += "\r\n\r\nCould not connect to SIMS with your current username and/or password";
                     }
-                    else if (testResult == MISSyncCore.Configuration.simsConnectionTestResults.WrongTrustedUser)
+                    else if (testResult == MISSyncCore.Configuration.simsConnectionTestResults.trustedAuthenticationNotAccepted)
                     {
                         connectionTestTextBox.Text += "\r\n\r\nCould not connect to SIMS with your current trusted user account";
                     }
-                    else if (testResult == MISSyncCore.Configuration.simsConnectionTestResults.DatabaseNotFound)
+                    else if (testResult == MISSyncCore.Configuration.simsConnectionTestResults.badSimsPath)
                     {
                         connectionTestTextBox.Text += "\r\n\r\nCould not locate SIMS with your current settings";
                     }

@@ -8,7 +8,7 @@ using System.Diagnostics;
 
 using MISSyncCore.SecWS;
 using MISSyncCore.Configuration;
-using MISSyncCore.Parents.Import;
+using static MISSyncCore.Parents.Import;
 using MISSyncCore;
 
 namespace MISSync
@@ -1453,7 +1453,7 @@ namespace MISSync
 		#region reporting
 		private void resetAttendanceReportButton_Click(object sender, EventArgs e)
 		{
-			LogFile.AddLog("Resetting Attendance reports.", LogFile.LogLevel.Detailed);
+			LogFile.AddLog("Resetting Attendance reports.", LogFile.LogLevel.Info);
 			// The name is cleared and the version set to 0 before the update, so
 			// UpdateSimsAttendanceReport starts from an empty report state.
 			Sims.SaveAttendanceReportName("");
@@ -1464,7 +1464,7 @@ namespace MISSync
 		
 		private void resetSimsReportButton_Click(object sender, EventArgs e)
 		{
-			LogFile.AddLog("Resetting SIMS reports.", LogFile.LogLevel.Detailed);
+			LogFile.AddLog("Resetting SIMS reports.", LogFile.LogLevel.Info);
 			// The mapping is deleted first, while its name can still be read from the saved
 			// credentials. The name is cleared a few lines below.
 			Mappings.DeleteMapping(Sims.GetSimsCredentials().mappingToUse);
@@ -1490,19 +1490,19 @@ namespace MISSync
 
             switch (TestResults)
             {
-                case simsConnectionTestResults.PathInvalid:
+                case simsConnectionTestResults.badSimsPath:
                     MessageBox.Show("The SIMS path is not correct.\r\nPlease locate the \"SIMS .NET\" folder.",
                         "Connection test", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     break;
-                case simsConnectionTestResults.UserInvalid:
+                case simsConnectionTestResults.badUsernameOrPassword:
 					MessageBox.Show("The SIMS username or password provided is not correct.",
 						"Connection test", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     break;
-                case simsConnectionTestResults.TrustedLogon:
+                case simsConnectionTestResults.trustedAuthenticationNotAccepted:
 					MessageBox.Show("SIMS has not allowed you to log in with a trusted connection.",
 						"Connection test", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     break;
-                case simsConnectionTestResults.Successful:
+                case simsConnectionTestResults.loginSuccessful:
 					MessageBox.Show("SIMS connection successful.", "Connection test", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     break;
                 // Any result without its own case, including new enum values, is reported as a
@@ -1557,7 +1557,7 @@ namespace MISSync
 		{
 			// Without the Attendance module, the tab is removed and none of the meal type lookups
 			// below run.
-			if ((Security.ModuleAllowance & WS.Credential.Modules.Attendance) == 0)
+			if ((Security.ModuleAllowance & ModuleIds.AttendanceImport) == 0)
 			{
 				TabPage tabPageToRemove = null;
 				// remove the Attendance tab

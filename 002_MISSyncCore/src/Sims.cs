@@ -1091,6 +1091,15 @@ namespace MISSyncCore
             #region sims connection test
 
             /// <summary>
+            /// True when the folder exists and holds CommandReporter.exe, the same path checks
+            /// TestSimsConnection makes before it logs in.
+            /// </summary>
+            public static bool IsSimsValid(string location)
+            {
+                return location != "" && Directory.Exists(location) && File.Exists(location + "\\CommandReporter.exe");
+            }
+
+            /// <summary>
             /// Tests the login by running CommandReporter with an empty report name. Credentials
             /// are checked before the report name, so the error that comes back shows which step
             /// failed.

@@ -56,7 +56,7 @@ namespace MISSync.UIBits
 			{
 				myDinerType = value;
 
-				if (value == Attendance.DinerTypes.Student || value == Attendance.DinerTypes.Both)
+				if (value == Attendance.DinerTypes.Pupil)
 				{
 					filterComboBox.Visible = true;
 					getSimsButtom.Visible = true;
@@ -352,7 +352,7 @@ namespace MISSync.UIBits
 			MISSyncCore.Configuration.simsConnectionTestResults error = MISSyncCore.Configuration.Sims.TestSimsConnection(simsUserCredentials.username, simsUserCredentials.password, simsUserCredentials.installationPath, simsUserCredentials.useTrustedLogin, simsUserCredentials.serverName, simsUserCredentials.databaseName);
 			switch (error)
 			{
-				case MISSyncCore.Configuration.simsConnectionTestResults.failDueToInvalidAccess:
+				case MISSyncCore.Configuration.simsConnectionTestResults.badUsernameOrPassword:
 				{
 					SimsUserNameRequester requestCredentials = new SimsUserNameRequester();
 					requestCredentials.ShowDialog();
@@ -367,22 +367,22 @@ namespace MISSync.UIBits
 					}
 					break;
 				}
-				case MISSyncCore.Configuration.simsConnectionTestResults.success:
+				case MISSyncCore.Configuration.simsConnectionTestResults.loginSuccessful:
 					break;
-				case MISSyncCore.Configuration.simsConnectionTestResults.failDueToSimsNotFound:
+				case MISSyncCore.Configuration.simsConnectionTestResults.badSimsPath:
 				{
 					importTabControl.SelectedIndex = 1;
 					importResultsListBox.Items.Add("Unable to locate SIMS");
 					importResultsListBox.Items.Add("Please update the SIMS path in the settings screen.");
 					return;
 				}
-				case MISSyncCore.Configuration.simsConnectionTestResults.failDueToTrustedLogin:
+				case MISSyncCore.Configuration.simsConnectionTestResults.trustedAuthenticationNotAccepted:
 				{
 					importTabControl.SelectedIndex = 1;
 					importResultsListBox.Items.Add("Unable connect to SIMS with your trusted login.");
 					return;
 				}
-				case MISSyncCore.Configuration.simsConnectionTestResults.failDueToUknownCause:
+				case MISSyncCore.Configuration.simsConnectionTestResults.unknownFailure:
 				default:
 				{
 					importTabControl.SelectedIndex = 1;
@@ -518,7 +518,7 @@ namespace MISSync.UIBits
 				ArrayList mealTypes = new ArrayList();
 				mealTypes.Add("No meal");
 
-				if (myDinerType == Attendance.DinerTypes.Student)
+				if (myDinerType == Attendance.DinerTypes.Pupil)
 				{
 					MISSyncCore.Configuration.AttendanceMapping myMealMapping = MISSyncCore.Configuration.Attendance.GetAttendanceMapping();
 
@@ -652,7 +652,7 @@ namespace MISSync.UIBits
 				dateUpButton.Enabled = false;
 				dateDownButton.Enabled = false;
 
-				if (myDinerType == Attendance.DinerTypes.None) return;
+				if (myDinerType == Attendance.DinerTypes.NotSet) return;
 
 				uploadProgressBar.Value += 33;
 				// SelectedItem must not be null here, unlike in getPpData, which falls back to
@@ -724,7 +724,7 @@ namespace MISSync.UIBits
 
 		public void getPpData()
 		{
-			if (myDinerType == Attendance.DinerTypes.None) return;
+			if (myDinerType == Attendance.DinerTypes.NotSet) return;
 			uploadProgressBar.Value += 25;
 
 			string pFilter = "All";
@@ -751,7 +751,7 @@ namespace MISSync.UIBits
 
 		private string FindMealName(int id)
 		{
-			if (myDinerType == Attendance.DinerTypes.Student)
+			if (myDinerType == Attendance.DinerTypes.Pupil)
 			{
 				MISSyncCore.Configuration.AttendanceMapping	mapping = MISSyncCore.Configuration.Attendance.GetAttendanceMapping();
 				if (id == mapping.absentID) return mapping.absentName;
@@ -779,8 +779,8 @@ namespace MISSync.UIBits
 			ArrayList	Errors = new ArrayList();
 
 			// Replace with null objects becuase the user has cleared all the data.
-			if (altaNixData == null) altaNixData = new Attendance.ImportFile("", Attendance.DinerTypes.None);
-			if (misData == null) misData = new Attendance.ImportFile("", Attendance.DinerTypes.None);
+			if (altaNixData == null) altaNixData = new Attendance.ImportFile("", Attendance.DinerTypes.NotSet);
+			if (misData == null) misData = new Attendance.ImportFile("", Attendance.DinerTypes.NotSet);
 
 			// The merge result is rebuilt from both imports on every redraw. Grid edits held only
 			// in the old mergedData are replaced by the imported values.
@@ -1000,7 +1000,7 @@ namespace MISSync.UIBits
 		{
 			// Convert string in grid to SQL meal type
 			int newMealCodeInSql = 0;
-			if (myDinerType == Attendance.DinerTypes.Student)
+			if (myDinerType == Attendance.DinerTypes.Pupil)
 			{
 				MISSyncCore.Configuration.AttendanceMapping	mapping = MISSyncCore.Configuration.Attendance.GetAttendanceMapping();
 				// Checks run in order and the last match wins, so a mapping name equal to "No

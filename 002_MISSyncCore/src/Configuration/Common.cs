@@ -4,11 +4,16 @@ using Microsoft.Win32;
 
 namespace MISSyncCore.Configuration
 {
+	/// <summary>
+	/// The values are powers of two, so systems can be tested as flags.
+	/// </summary>
 	public enum MisSystems
 	{
 		None,
 		Other,
-		SimsDotNet
+		SIMS,
+		ISAMS = 4,
+		EMS = 8
 	}
 
 	public enum DataSource
