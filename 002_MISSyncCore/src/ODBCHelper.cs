@@ -72,7 +72,13 @@ namespace MISSyncCore
                 {
                     Directory.CreateDirectory(Configuration.Constants.TempPath);
                 }
-                    
+
+                // A file already in the temp folder is its own copy: copying it onto itself fails
+                // on Windows and empties it under mono, so the caller reads it where it is.
+                if (string.Equals(Path.GetFullPath(fileName.Replace('\\', Path.DirectorySeparatorChar)),
+                        Path.GetFullPath(tempFile.Replace('\\', Path.DirectorySeparatorChar)), StringComparison.OrdinalIgnoreCase))
+                    return null;
+
                 File.Copy(fileName, tempFile, true);
 
                 return tempFile;

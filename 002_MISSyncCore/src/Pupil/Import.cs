@@ -275,11 +275,12 @@ namespace MISSyncCore.Pupil
                 // Retrieve the trailing file name.
                 try
                 {
-                    // Takes the text between the last backslash and the last dot. For example,
-                    // C:\data\pupils.v2.csv gives "pupils.v2", which then becomes "pupils v2" with
-                    // the dot removed. A name without a dot makes the length negative and falls
-                    // through to the catch.
-                    current = fileName.Substring(fileName.LastIndexOf("\\")+1,fileName.LastIndexOf(".")-(fileName.LastIndexOf("\\")+1));
+                    // Takes the text between the last backslash (or slash, as mono's file dialogs
+                    // give) and the last dot. For example, C:\data\pupils.v2.csv gives "pupils.v2",
+                    // which then becomes "pupils v2" with the dot removed. A name without a dot
+                    // makes the length negative and falls through to the catch.
+                    int folderEnd = fileName.LastIndexOfAny(new char[] { '\\', '/' });
+                    current = fileName.Substring(folderEnd+1,fileName.LastIndexOf(".")-(folderEnd+1));
                     // Dots are stripped so the only dot left in the temp name is the one before
                     // .tmp.
                     current = current.Replace(".","");
