@@ -17,6 +17,7 @@ namespace MISSync.Tests
             string folder = Path.Combine(Path.GetTempPath(), "missync-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             Constants.AppDataFilesLocation = folder;
+            Constants.MISSyncClientVerion = typeof(MISSyncMain).Assembly.GetName().Version;
             Assert.True(Config.ValidFile());
             return folder;
         }

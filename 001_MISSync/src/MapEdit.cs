@@ -1317,10 +1317,11 @@ namespace MISSync
         /// </summary>
         private void altaNixFieldsList_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // SelectedItem can be null here after an item is removed. GetItemText then gives an
-            // empty string, which falls to the default branch.
-            SetDisplayNames(altaNixFieldsList.GetItemText(altaNixFieldsList.SelectedItem));
-            switch (altaNixFieldsList.GetItemText(altaNixFieldsList.SelectedItem))
+            // SelectedItem can be null here after an item is removed. That gives an empty string
+            // (mono's GetItemText does not take null), which falls to the default branch.
+            string field = altaNixFieldsList.SelectedItem == null ? "" : altaNixFieldsList.GetItemText(altaNixFieldsList.SelectedItem);
+            SetDisplayNames(field);
+            switch (field)
             {
                 case "DateOfBirth":
                     // FindString matches by prefix and returns -1 when nothing matches. Setting

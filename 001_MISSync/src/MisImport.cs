@@ -393,7 +393,7 @@ namespace MISSync
 			uploading = false;
 			saveButton.Enabled = false;
 			uploadButton.Enabled = false;
-			// For WONDE the form is file-driven: it uses a mapping and input file, and Refresh
+			// For Other the form is file-driven: it uses a mapping and input file, and Refresh
 			// stays disabled until a file import is wired to it.
 			if (Security.MisSelection == MisSystems.Other)
 			{
@@ -520,10 +520,10 @@ namespace MISSync
 
 		private void refreshButton_Click(object sender, EventArgs e)
 		{
-			// if Wonde then this button should just call the import event handler
+			// if Other then this button should just call the import event handler
 			if (Security.MisSelection == MisSystems.Other)
 			{
-				// For WONDE, Refresh is the same as Import, including the file and mapping checks.
+				// For Other, Refresh is the same as Import, including the file and mapping checks.
 				importButton_Click(sender, e);
 				return;
 			}
@@ -669,7 +669,7 @@ namespace MISSync
 						default:
 							throw (new ApplicationException("The requested mapping is not supported by this version."));
 					}
-					// WONDE results stay editable in the grid, while SIMS results are set
+					// Other results stay editable in the grid, while SIMS results are set
 					// read-only below.
 					resultsDataGrid.ReadOnly = false;
 				}
@@ -776,7 +776,7 @@ namespace MISSync
 
 				DisplayGrid(mapping2);
 
-				// The bar is forced to 100 whatever the earlier steps added up to. For WONDE they
+				// The bar is forced to 100 whatever the earlier steps added up to. For Other they
 				// total 10+40+40=90, and for SIMS 5+45+40=90.
 				UpdateProgressBar(100, caption);
 
@@ -913,9 +913,8 @@ namespace MISSync
 				else
 					return;
 
-				// The directory is taken as everything before the last backslash. A file name
-				// without a backslash makes Substring throw, and that exception is only logged.
-				if (!Directory.Exists(saveFileName.Substring(0, saveFileName.LastIndexOf(@"\"))))
+				// The file's folder must exist.
+				if (!Directory.Exists(Path.GetDirectoryName(saveFileName)))
 				{
 					System.Windows.Forms.MessageBox.Show("Output path is not valid.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 					return;
