@@ -1,0 +1,85 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using MISSyncCore;
+using MISSyncCore.Configuration;
+using MISSyncCore.Pupil;
+using Xunit;
+
+namespace MISSync.Tests
+{
+    public class UnattendedUploadTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public UnattendedUploadTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// Runs MISSync.exe as a user's scheduled task does, from a copy of the program whose
+        /// config points at the test's stand-in server.
+        /// </summary>
+        private string RunProgram(string arguments)
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            string copy = Path.Combine(Path.GetTempPath(), "missync-tests", "bin-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(copy);
+            foreach (string file in Directory.GetFiles(bin))
+                File.Copy(file, Path.Combine(copy, Path.GetFileName(file)));
+            string config = Path.Combine(copy, "MISSync.exe.config");
+            File.WriteAllText(config, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "001_MISSync", "App.config"))
+                .Replace("http://127.0.0.1:8089/MISWS/", server.Url));
+            ProcessStartInfo psi = new ProcessStartInfo(Path.Combine(copy, "MISSync.exe"), arguments);
+            psi.UseShellExecute = false;
+            using (Process p = Process.Start(psi))
+            {
+                Assert.True(p.WaitForExit(120000));
+            }
+            return copy;
+        }
+
+        private string Setup(string folder)
+        {
+            Security.SaveOrgId(StandInServer.OrgId);
+            Security.SaveGUILessUserNameAndPassword(StandInServer.UserName, StandInServer.Password);
+            Security.SaveProxyCredentials(false, false, "", "", "", "");
+            Mapping m = new Mapping();
+            m.mappingName = "School CSV";
+            m.mappingExt = ".csv";
+            m.openAs = importType.csv;
+            m.mappingColumnSeparator = ',';
+            m.headerLineOn = 1;
+            m.ppAdmissionNumber.name = "Adno";
+            m.ppSurname.name = "Surname";
+            m.ppChosenName.name = "Forename";
+            m.ppRegGroup.name = "Reg";
+            Mappings.SaveNewMapping(m);
+            return TestData.WriteFile(folder, "pupils.csv", "Adno,Forename,Surname,Reg\r\n1,Ann,Smith,3A\r\n2,Bob,Jones,4B\r\n");
+        }
+
+        [Fact]
+        public void NonSimsUploadSendsTheFileOnlyWhenItChanged()
+        {
+            string folder = TestData.NewDataFolder();
+            string data = Setup(folder);
+            Security.AllowGuilessOperation = true;
+            string args = "\"/config=" + folder + "\" /nonesimsupload \"/mapping=School CSV\" \"/datafile=" + data + "\"";
+
+            RunProgram(args);
+            server.LogIn();
+            Assert.Equal(new[] { "All", "3A", "4B" }, MISSyncCore.Attendance.Utils.GetClassFilterList());
+            Assert.NotEqual("", Sims.LoadReportHash());
+
+            // Empty the server's list; the same file again is not uploaded again.
+            Assert.True(new ExportToWeb(false, new SortableBindingList<Import.ppRecord>(), true, DataSource.MisSyncImportCSV).ExportTo());
+            RunProgram(args);
+            Assert.Equal(new[] { "All" }, MISSyncCore.Attendance.Utils.GetClassFilterList());
+
+            File.AppendAllText(data, "3,Cat,Brown,5C\r\n");
+            RunProgram(args);
+            Assert.Equal(new[] { "All", "3A", "4B", "5C" }, MISSyncCore.Attendance.Utils.GetClassFilterList());
+        }
+    }
+}
