@@ -246,9 +246,7 @@ namespace MISSyncCore.Staff
                         studentNode.AppendChild(dataNode);
 
                         dataNode = xmlDoc.CreateElement("", "DOB", "");
-                        // A fixed DOB is written in place of vis.DOB, so reloading the backup
-                        // gives every record 2000-01-01.
-                        xmlText = xmlDoc.CreateTextNode("2000-01-01");
+                        xmlText = xmlDoc.CreateTextNode(vis.DOB);
                         dataNode.AppendChild(xmlText);
                         studentNode.AppendChild(dataNode);
 
