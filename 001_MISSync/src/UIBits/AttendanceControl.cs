@@ -27,7 +27,7 @@ namespace MISSync.UIBits
 
 		private Attendance.Import altaNixData;
 		private Attendance.Import misData;
-		private System.Collections.ArrayList mergedData;
+		private System.Collections.ArrayList mergedData = new System.Collections.ArrayList();
 		private System.Collections.ArrayList originalData;
 		private System.Windows.Forms.TabControl importTabControl;
 		private System.Windows.Forms.TabPage attendanceTabPage;

@@ -357,8 +357,10 @@ namespace MISSyncCore.Attendance
                         throw;
                     }
                 }
-
-                throw;
+                else
+                {
+                    throw;
+                }
             }
             return ret;
         }
