@@ -898,8 +898,12 @@ namespace MISSync
         private void onlineHelpMenuItem_Click(object sender, EventArgs e)
         {
             // The help address comes from app settings; an empty or missing value makes
-            // Process.Start fail on the UI thread.
-            Process.Start(ConfigurationSettings.AppSettings["HelpPageAddress"]);
+            // Process.Start fail on the UI thread. Mono opens no address itself, so off Windows
+            // xdg-open is asked to.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                Process.Start(ConfigurationSettings.AppSettings["HelpPageAddress"]);
+            else
+                Process.Start("xdg-open", ConfigurationSettings.AppSettings["HelpPageAddress"]);
         }
 
         private void aboutMenuItem_Click(object sender, EventArgs e)

@@ -1519,9 +1519,9 @@ namespace MISSync
 
 		private void showLocationButton_Click(object sender, EventArgs e)
 		{
-			// Explorer opens the folder that is currently set. A location changed during this
-			// session is shown only if the Constants value reflects it.
-			Process.Start("explorer.exe", MISSyncCore.Configuration.Constants.AppDataFilesLocation);
+			// Explorer (xdg-open off Windows) opens the folder that is currently set. A location
+			// changed during this session is shown only if the Constants value reflects it.
+			Process.Start(Environment.OSVersion.Platform == PlatformID.Win32NT ? "explorer.exe" : "xdg-open", MISSyncCore.Configuration.Constants.AppDataFilesLocation);
 		}
 
 		private void changeButton_Click(object sender, System.EventArgs e)
