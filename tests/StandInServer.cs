@@ -18,12 +18,13 @@ namespace MISSync.Tests
         public const string OrgId = "1001";
         private readonly Process process;
         public readonly string Url;
+        public readonly string DataFolder;
 
         public StandInServer()
         {
             string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", ".."));
             string exe = Path.Combine(root, "stubs", "AltaNixServer", "site", "bin", "AltaNixServer.exe");
-            string data = Path.Combine(Path.GetTempPath(), "missync-tests", "server-" + Guid.NewGuid().ToString("N"));
+            string data = DataFolder = Path.Combine(Path.GetTempPath(), "missync-tests", "server-" + Guid.NewGuid().ToString("N"));
             int port = 18089;
             Url = "http://127.0.0.1:" + port + "/MISWS/";
             ProcessStartInfo psi = new ProcessStartInfo(exe, port + " \"" + data + "\"");

@@ -81,5 +81,21 @@ namespace MISSync.Tests
             RunProgram(args);
             Assert.Equal(new[] { "All", "3A", "4B", "5C" }, MISSyncCore.Attendance.Utils.GetClassFilterList());
         }
+
+        [Fact]
+        public void SimsRunRefreshesTheReportThenStopsAtThePlatformCheck()
+        {
+            string folder = TestData.NewDataFolder();
+            Setup(folder);
+            server.LogIn();
+            Sims.SaveSimsCredentials("simsuser", "sims pw", SimsTests.NewSimsFolder(), false, "", "");
+            Security.AllowGuilessOperation = true;
+
+            RunProgram("\"/config=" + folder + "\" /sims");
+            Assert.Equal("AltaNix Pupils", Sims.GetSimsCredentials().reportName);
+            string log = File.ReadAllText(Directory.GetFiles(Constants.LogFilePath)[0]);
+            Assert.Contains("Installing report", log);
+            Assert.Contains("Supported on Windows NT or later only", log);
+        }
     }
 }
