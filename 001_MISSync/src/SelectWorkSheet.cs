@@ -141,13 +141,14 @@ namespace MISSync
 		}
 
 		/// <summary>
-		/// Text also accepts a name typed by hand, not only an item from the list. Hide ends the
-		/// modal ShowDialog, so the caller can still read SheetName.
+		/// Text also accepts a name typed by hand, not only an item from the list. Close ends the
+		/// modal ShowDialog without disposing the form, so the caller can still read SheetName
+		/// (Hide leaves mono's other windows disabled).
 		/// </summary>
 		private void selectButton_Click(object sender, System.EventArgs e)
 		{
 			sheetName = this.worksheetSelection.Text;
-			this.Hide();
+			this.Close();
 		}
 	}
 }
