@@ -199,14 +199,20 @@ namespace MISSync.Tests
         }
 
         [Fact]
-        public void UploadBeforeAnythingIsLoadedDoesNothing()
+        public void UploadBeforeAnythingIsLoadedDoesNothingAndTheWeekStillLoads()
         {
+            MISSyncCore.Staff.Import staff = new MISSyncCore.Staff.Import();
+            staff.AddStaff("S1", "", "Jones", "Anne", "", "Staff", "Kitchen");
+            new MISSyncCore.Staff.ExportToWeb(false, staff.StaffList).ExportTo();
             using (StaffAttendance form = new StaffAttendance())
             {
                 form.Show();
                 MISSync.UIBits.AttendanceControl control = Ui.Get<MISSync.UIBits.AttendanceControl>(form, "attendanceControl");
                 Ui.Click(control, "uploadButton_Click");
                 Assert.True(control.AskToAbandonChanges());
+
+                Ui.Click(control, "getPpButton_Click");
+                Assert.Single(Ui.Get<ArrayList>(control, "mergedData"));
             }
         }
     }

@@ -398,6 +398,8 @@ namespace MISSync.UIBits
 				feedbackLabel.Visible = false;
 				Cursor = Cursors.WaitCursor;
 				uploadProgressBar.Visible = true;
+				// The loaders count up to 100; an upload may have left the range at its record count.
+				uploadProgressBar.Maximum = 100;
 				uploadProgressBar.Value = 0;
 
 				// Once one source is loaded, the other button's caption says it will merge. Each
@@ -427,6 +429,8 @@ namespace MISSync.UIBits
 				feedbackLabel.Visible = false;
 				Cursor = Cursors.WaitCursor;
 				uploadProgressBar.Visible = true;
+				// The loaders count up to 100; an upload may have left the range at its record count.
+				uploadProgressBar.Maximum = 100;
 				uploadProgressBar.Value = 0;
 
 				if (getSimsButtom.Enabled) { getSimsButtom.Text = "Merge SIMS attendance"; }
