@@ -44,6 +44,21 @@ namespace MISSync.Tests
         }
 
         [Fact]
+        public void SettingsOpenInALocalLoginWithNoServer()
+        {
+            Security.SaveGUILessUserNameAndPassword(StandInServer.UserName, StandInServer.Password);
+            Security.AllowGuilessOperation = true;
+            Assert.True(Security.LocalLogin());
+            Constants.wsurl = "http://127.0.0.1:1/MISWS/";
+            using (Settings settings = new Settings())
+            {
+                settings.Show();
+                Assert.True(Ui.Get<CheckBox>(settings, "guilessOperationCheckBox").Checked);
+                Assert.Equal("", Ui.Get<TextBox>(settings, "guilessOperationUserNameTextBox").Text);
+            }
+        }
+
+        [Fact]
         public void ExcludedFieldsAreLeftOutOfTheUpload()
         {
             Mapping m = new Mapping();

@@ -1822,8 +1822,13 @@ namespace MISSync
 			{
 				MisCredential guil = Security.GetMisUserNameAndPassword(guilessUserName, guilessPassword);
 
-				guilessOperationUserNameTextBox.Text = guil.UserName;
-				guilessOperationPasswordTextBox.Text = guil.Password;
+				// Null when the server could not be asked or refused the login (as offline, in a
+				// local login); the boxes then stay empty.
+				if (guil != null)
+				{
+					guilessOperationUserNameTextBox.Text = guil.UserName;
+					guilessOperationPasswordTextBox.Text = guil.Password;
+				}
 			}
 			// A local login overrides the loaded values. The MIS fields are cleared and disabled,
 			// and GUI-less operation cannot be changed.
