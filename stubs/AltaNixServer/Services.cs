@@ -194,7 +194,7 @@ namespace AltaNixServer
         public string ClassGroup;
     }
 
-    public class VisitorContainer
+    public class DinerContainer
     {
         public string ID;
         public string ForeName;
@@ -203,13 +203,12 @@ namespace AltaNixServer
         public string ClassGroup;
     }
 
-    public class OtherContainer
+    public class VisitorContainer : DinerContainer
     {
-        public string ID;
-        public string ForeName;
-        public string LastName;
-        public string YearGroup;
-        public string ClassGroup;
+    }
+
+    public class OtherContainer : DinerContainer
+    {
     }
 
     [WebService(Namespace = "http://www.schoolpayments.example/MISWS/ImportMethods")]
@@ -377,28 +376,22 @@ namespace AltaNixServer
         [return: XmlArrayItem(IsNullable = false)]
         public VisitorContainer[] HandleVisitorDataRequest(string userName, string password, string supplierExtID)
         {
-            List<VisitorContainer> list = new List<VisitorContainer>();
-            foreach (XmlNode r in StoredRecords(userName, password, supplierExtID, "VISITOR"))
-            {
-                VisitorContainer c = new VisitorContainer();
-                c.ID = Store.Field(r, "AdmissionNumber");
-                c.ForeName = Store.Field(r, "ChosenName");
-                c.LastName = Store.Field(r, "Surname");
-                c.YearGroup = Store.Field(r, "group_code");
-                c.ClassGroup = Store.Field(r, "RegGroup");
-                list.Add(c);
-            }
-            return list.ToArray();
+            return Diners<VisitorContainer>(userName, password, supplierExtID, "VISITOR");
         }
 
         [WebMethod]
         [return: XmlArrayItem(IsNullable = false)]
         public OtherContainer[] HandleOtherDataRequest(string userName, string password, string supplierExtID)
         {
-            List<OtherContainer> list = new List<OtherContainer>();
-            foreach (XmlNode r in StoredRecords(userName, password, supplierExtID, "OTHER"))
+            return Diners<OtherContainer>(userName, password, supplierExtID, "OTHER");
+        }
+
+        private static T[] Diners<T>(string userName, string password, string orgId, string type) where T : DinerContainer, new()
+        {
+            List<T> list = new List<T>();
+            foreach (XmlNode r in StoredRecords(userName, password, orgId, type))
             {
-                OtherContainer c = new OtherContainer();
+                T c = new T();
                 c.ID = Store.Field(r, "AdmissionNumber");
                 c.ForeName = Store.Field(r, "ChosenName");
                 c.LastName = Store.Field(r, "Surname");
