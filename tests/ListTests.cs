@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Windows.Forms;
 using MISSyncCore.Configuration;
 using Xunit;
 using StaffImport = MISSyncCore.Staff.Import;
@@ -45,6 +46,34 @@ namespace MISSync.Tests
             return string.Join(", ", (string[])names.ToArray(typeof(string)));
         }
 
+        /// <summary>
+        /// Clicks the form's Upload with "To AltaNix" chosen, answering No to every question, and
+        /// gives the titles of the message boxes shown.
+        /// </summary>
+        private static ArrayList UploadFromTheForm(Form form, string webRadioButton)
+        {
+            ArrayList shown = new ArrayList();
+            form.Show();
+            Ui.Get<RadioButton>(form, webRadioButton).Checked = true;
+            using (Timer timer = new Timer())
+            {
+                timer.Interval = 200;
+                timer.Tick += delegate
+                {
+                    foreach (Form open in Application.OpenForms)
+                        if (open != form && open.Modal)
+                        {
+                            shown.Add(open.Text);
+                            open.DialogResult = DialogResult.No;
+                        }
+                };
+                timer.Start();
+                Ui.Click(form, "exportButton_Click");
+            }
+            form.Dispose();
+            return shown;
+        }
+
         [Fact]
         public void StaffUploadedAndImportedFromTheWebComeBackTheSame()
         {
@@ -65,6 +94,10 @@ namespace MISSync.Tests
             MISSyncCore.Staff.ImportFromWeb fromWeb = new MISSyncCore.Staff.ImportFromWeb();
             fromWeb.ImportData();
             Assert.Equal(Names(saved.StaffList), Names(fromWeb.StaffList));
+
+            // Uploading an emptied list asks first.
+            new StaffImport().Save();
+            Assert.Equal(new[] { "Empty List" }, UploadFromTheForm(new StaffManager(), "staffExportWebRadioButton").ToArray());
         }
 
         [Fact]
@@ -126,6 +159,9 @@ namespace MISSync.Tests
             MISSyncCore.Visitors.ImportFromWeb fromWeb = new MISSyncCore.Visitors.ImportFromWeb();
             fromWeb.ImportData();
             Assert.Equal(Names(saved.VisitorList), Names(fromWeb.VisitorList));
+
+            new MISSyncCore.Visitors.Import().Save();
+            Assert.Equal(new[] { "Empty List" }, UploadFromTheForm(new VisitorsManager(), "exportWebRadioButton").ToArray());
         }
 
         [Fact]
@@ -146,11 +182,8 @@ namespace MISSync.Tests
             fromWeb.ImportData();
             Assert.Equal(Names(saved.OtherList), Names(fromWeb.OtherList));
 
-            // An empty list deletes everything on file.
-            new MISSyncCore.Others.ExportToWeb(false, new ArrayList()).ExportTo();
-            MISSyncCore.Others.ImportFromWeb none = new MISSyncCore.Others.ImportFromWeb();
-            none.ImportData();
-            Assert.Empty(none.OtherList);
+            new MISSyncCore.Others.Import().Save();
+            Assert.Equal(new[] { "Empty List" }, UploadFromTheForm(new OthersManager(), "exportWebRadioButton").ToArray());
         }
     }
 }

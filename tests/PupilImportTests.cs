@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using MISSyncCore.Configuration;
 using MISSyncCore;
@@ -32,49 +33,28 @@ namespace MISSync.Tests
         /// </summary>
         private static Mapping StoredMapping()
         {
-            Mappings.SaveNewMapping(SchoolMapping());
+            Mappings.SaveNewMapping(TestData.SchoolMapping());
             return Mappings.GetMappingByName("School CSV");
-        }
-
-        private static Mapping SchoolMapping()
-        {
-            Mapping m = new Mapping();
-            m.mappingName = "School CSV";
-            m.mappingExt = ".csv";
-            m.openAs = importType.csv;
-            m.mappingColumnSeparator = ',';
-            m.headerLineOn = 1;
-            m.ppAdmissionNumber.name = "Adno";
-            m.ppAdmissionNumber.required = true;
-            m.ppAdmissionNumber.padWith = "0";
-            m.ppAdmissionNumber.fieldSize = 6;
-            m.ppChosenName.name = "Forename";
-            m.ppSurname.name = "Surname";
-            m.ppSurname.required = true;
-            m.ppgroup_code.name = "Year";
-            m.ppRegGroup.name = "Reg";
-            m.ppfree_meal.name = "FSM";
-            m.ppfree_meal.trueFlag = "Y";
-            m.ppfree_meal.falseFlag = "N";
-            m.ppGender.name = "Sex";
-            m.ppGender.maleFlag = "Boy";
-            m.ppGender.femaleFlag = "Girl";
-            m.ppDateOfBirth.name = "DOB";
-            m.ppDateOfBirth.dateFormat = "yyyy-mm-dd";
-            return m;
         }
 
         [Fact]
         public void CreateAMappingFromSampleCsvSavesIntoConfig()
         {
             string sample = TestData.WriteFile(folder, "sample.csv", Csv);
-            using (MapEdit edit = new MapEdit())
+            // Opened as the program does: in the main window at its first size, over the maximised
+            // Home screen.
+            using (Form main = new Form { IsMdiContainer = true, Size = new System.Drawing.Size(1008, 500) })
+            using (MapEdit edit = new MapEdit { MdiParent = main })
             {
+                main.Show();
+                new Form { MdiParent = main, WindowState = FormWindowState.Maximized }.Show();
                 edit.Show();
                 Ui.Get<TextBox>(edit, "exampleFileText").Text = sample;
                 Ui.Get<TextBox>(edit, "mapNameText").Text = "From sample";
                 Ui.Get<ComboBox>(edit, "separatorSelection").Text = "Comma";
                 Ui.Click(edit, "okButton_Click");
+                // The field panel keeps Save and Cancel in view.
+                Assert.Equal(Ui.Get<GroupBox>(edit, "mapInfoGroupBox").Bounds, Ui.Get<GroupBox>(edit, "mappingEditGroupBox").Bounds);
                 ListBox fileFields = Ui.Get<ListBox>(edit, "fileFieldsList");
                 Assert.Equal(new object[] { "Adno", "Forename", "Surname", "Year", "Reg", "FSM", "Sex", "DOB" }, new System.Collections.ArrayList(fileFields.Items).ToArray());
 
@@ -107,15 +87,21 @@ namespace MISSync.Tests
         {
             server.LogIn();
             Security.MisSelection = MisSystems.Other;
-            Mappings.SaveNewMapping(SchoolMapping());
+            Mappings.SaveNewMapping(TestData.SchoolMapping());
+            Security.SaveWSCredentials("office@school.example", false, true);
+            string blank = TestData.WriteFile(folder, "blank.csv", "Adno,Forename,Surname,Year,Reg,FSM,Sex,DOB\r\n,,,,,,,\r\n");
             string data = TestData.WriteFile(folder, "pupils.csv", Csv);
 
             using (MisImport form = new MisImport())
             {
                 form.IsPupilImport = true;
                 form.Show();
-                Ui.Get<TextBox>(form, "inputFileText").Text = data;
                 Ui.Get<ComboBox>(form, "mappingSelection").Text = "School CSV";
+                // An import that yields nothing leaves nothing to save or upload.
+                Ui.Get<TextBox>(form, "inputFileText").Text = blank;
+                Ui.Call(form, "Import");
+                Assert.False(Ui.Get<Button>(form, "uploadButton").Enabled);
+                Ui.Get<TextBox>(form, "inputFileText").Text = data;
                 Ui.Call(form, "Import");
 
                 SortableBindingList<Import.ppRecord> rows = (SortableBindingList<Import.ppRecord>)Ui.Get<DataGridView>(form, "resultsDataGrid").DataSource;
@@ -136,6 +122,7 @@ namespace MISSync.Tests
                 Ui.Call(form, "Upload");
                 Assert.Contains("Succe", Ui.Get<RichTextBox>(form, "cmessagesRichTextBox").Text);
             }
+            Assert.Equal("office@school.example", File.ReadAllLines(Path.Combine(server.DataFolder, "orgs", StandInServer.OrgId, "notifications.txt")).Last());
             Assert.Equal(new[] { "All", "3A", "4B", "Year 3", "Year 4" }, MISSyncCore.Attendance.Utils.GetClassFilterList());
         }
 

@@ -61,27 +61,38 @@ namespace MISSync.Tests
         [Fact]
         public void ExcludedFieldsAreLeftOutOfTheUpload()
         {
-            Mapping m = new Mapping();
-            m.mappingName = "With postcode";
-            m.openAs = importType.csv;
-            m.mappingColumnSeparator = ',';
-            m.headerLineOn = 1;
-            m.ppAdmissionNumber.name = "Adno";
-            m.ppSurname.name = "Surname";
+            Mapping m = TestData.SchoolMapping();
             m.ppPostcode.name = "Postcode";
             Mappings.SaveNewMapping(m);
             Mapping exclusions = Mappings.FillMappingNamesWithDefaultNames(new Mapping());
             exclusions.ppPostcode.excludeFromExport = true;
             Mappings.SaveExclusions(exclusions);
 
-            ImportODBCCSV import = new ImportODBCCSV(Mappings.GetMappingByName("With postcode"),
-                TestData.WriteFile(folder, "p.csv", "Adno,Surname,Postcode\r\n1,Smith,AB1 2CD\r\n"), true);
+            ImportODBCCSV import = new ImportODBCCSV(Mappings.GetMappingByName("School CSV"),
+                TestData.WriteFile(folder, "p.csv", "Adno,Forename,Surname,Year,Reg,FSM,Sex,DOB,Postcode\r\n1,Ann,Smith,Y3,3A,N,Girl,2016-04-01,AB1 2CD\r\n"), true);
             import.ImportData();
             string output = Path.Combine(folder, "p.xml");
             new ExportToFile(output, import.ImportedRows, true).ExportTo();
             string xml = File.ReadAllText(output);
             Assert.Contains("<Surname>Smith</Surname>", xml);
             Assert.DoesNotContain("Postcode", xml);
+        }
+
+        [Fact]
+        public void DeleteRemovesTheSelectedMappingFromConfig()
+        {
+            server.LogIn();
+            Security.MisSelection = MisSystems.Other;
+            Mappings.SaveNewMapping(TestData.SchoolMapping());
+            using (Settings settings = new Settings())
+            {
+                settings.Show();
+                Ui.Click(settings, "deleteMappingButton_Click");
+                Ui.Get<ListBox>(settings, "mappingsListBox").SelectedItem = "School CSV";
+                Ui.Click(settings, "deleteMappingButton_Click");
+                Assert.Empty(Ui.Get<ListBox>(settings, "mappingsListBox").Items);
+            }
+            Assert.DoesNotContain("School CSV", Mappings.GetMappings().ToArray());
         }
 
         [Fact]

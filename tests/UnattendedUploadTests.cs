@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using MISSyncCore;
 using MISSyncCore.Configuration;
 using MISSyncCore.Pupil;
@@ -45,19 +46,14 @@ namespace MISSync.Tests
             Security.SaveOrgId(StandInServer.OrgId);
             Security.SaveGUILessUserNameAndPassword(StandInServer.UserName, StandInServer.Password);
             Security.SaveProxyCredentials(false, false, "", "", "", "");
-            Mapping m = new Mapping();
-            m.mappingName = "School CSV";
-            m.mappingExt = ".csv";
-            m.openAs = importType.csv;
-            m.mappingColumnSeparator = ',';
-            m.headerLineOn = 1;
-            m.ppAdmissionNumber.name = "Adno";
-            m.ppSurname.name = "Surname";
-            m.ppChosenName.name = "Forename";
-            m.ppRegGroup.name = "Reg";
-            Mappings.SaveNewMapping(m);
-            return TestData.WriteFile(folder, "pupils.csv", "Adno,Forename,Surname,Reg\r\n1,Ann,Smith,3A\r\n2,Bob,Jones,4B\r\n");
+            Security.SaveWSCredentials("office@school.example", false, true);
+            Mappings.SaveNewMapping(TestData.SchoolMapping());
+            // A folder named "config" in the file's path is no /config switch.
+            string files = Directory.CreateDirectory(Path.Combine(folder, "config")).FullName;
+            return TestData.WriteFile(files, "pupils.csv", Header + "1,Ann,Smith,Y3,3A,N,Girl,2016-04-01\r\n2,Bob,Jones,Y4,4B,N,Boy,2015-09-30\r\n");
         }
+
+        private const string Header = "Adno,Forename,Surname,Year,Reg,FSM,Sex,DOB\r\n";
 
         [Fact]
         public void NonSimsUploadSendsTheFileOnlyWhenItChanged()
@@ -69,17 +65,25 @@ namespace MISSync.Tests
 
             RunProgram(args);
             server.LogIn();
-            Assert.Equal(new[] { "All", "3A", "4B" }, MISSyncCore.Attendance.Utils.GetClassFilterList());
+            Assert.Equal(new[] { "All", "3A", "4B", "Y3", "Y4" }, MISSyncCore.Attendance.Utils.GetClassFilterList());
             Assert.NotEqual("", Sims.LoadReportHash());
+            // Automatic uploads ask for no e-mail unless "Receive email on automatic uploads" is set.
+            Assert.Equal("", File.ReadAllLines(Path.Combine(server.DataFolder, "orgs", StandInServer.OrgId, "notifications.txt")).Last());
 
             // Empty the server's list; the same file again is not uploaded again.
             Assert.True(new ExportToWeb(false, new SortableBindingList<Import.ppRecord>(), true, DataSource.MisSyncImportCSV).ExportTo());
             RunProgram(args);
             Assert.Equal(new[] { "All" }, MISSyncCore.Attendance.Utils.GetClassFilterList());
 
-            File.AppendAllText(data, "3,Cat,Brown,5C\r\n");
+            File.AppendAllText(data, "3,Cat,Brown,Y5,5C,N,Girl,2014-05-05\r\n");
             RunProgram(args);
-            Assert.Equal(new[] { "All", "3A", "4B", "5C" }, MISSyncCore.Attendance.Utils.GetClassFilterList());
+            Assert.Equal(new[] { "All", "3A", "4B", "5C", "Y3", "Y4", "Y5" }, MISSyncCore.Attendance.Utils.GetClassFilterList());
+
+            // An upload the server answers with Failed is tried again on the next run.
+            string hash = Sims.LoadReportHash();
+            File.WriteAllText(data, Header + "4,Dan,,Y6,6D,N,Boy,2013-06-06\r\n");
+            RunProgram(args);
+            Assert.Equal(hash, Sims.LoadReportHash());
         }
 
         [Fact]

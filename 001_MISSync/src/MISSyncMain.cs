@@ -400,10 +400,10 @@ namespace MISSync
                 /* Overriding config location argument */
                 foreach (string arg in args)
                 {
-                    // Matched by substring, so "/configuration=x" or "/CONFIG=x" also match; the
-                    // value is everything after the first '=', and with no '=' the whole argument
-                    // becomes the path.
-                    if (arg.ToLower().IndexOf("/config") > -1)
+                    // Matched at the start of the argument, so "/configuration=x" or "/CONFIG=x" also
+                    // match; the value is everything after the first '=', and with no '=' the whole
+                    // argument becomes the path.
+                    if (arg.ToLower().StartsWith("/config"))
                     {
                         Constants.AppDataFilesLocation = arg.Substring(arg.IndexOf("=") + 1);
                         ConfigChange = true;
@@ -424,13 +424,13 @@ namespace MISSync
                     {
                         NonSimsRun = true;
                     }
-                    // Same substring rule as /config: the mapping name is the text after the first
-                    // '=', e.g. "/mapping=Pupils" gives "Pupils".
-                    if (arg.ToLower().IndexOf("/mapping") > -1)
+                    // Same rule as /config: the mapping name is the text after the first '=', e.g.
+                    // "/mapping=Pupils" gives "Pupils".
+                    if (arg.ToLower().StartsWith("/mapping"))
                     {
                         mappingName = arg.Substring(arg.IndexOf("=") + 1);
                     }
-                    if (arg.ToLower().IndexOf("/datafile") > -1)
+                    if (arg.ToLower().StartsWith("/datafile"))
                     {
                         importFileName = arg.Substring(arg.IndexOf("=") + 1);
                     }
@@ -554,8 +554,8 @@ namespace MISSync
                     if (import.ReportHash != Sims.LoadReportHash())
                     {
                         Export export;
-                        export = new ExportToWeb(true, import.ImportedRows, true, import.DataSource);
-                        if (export.ExportTo())
+                        export = new ExportToWeb(Security.GetWebServiceCredentials().autoEmail, import.ImportedRows, true, import.DataSource);
+                        if (export.ExportTo() && export.ExportSuccess)
                             import.SaveReportHash();
                     }
                 }
@@ -587,8 +587,8 @@ namespace MISSync
                     if (import.ReportHash != Sims.LoadReportHash())
                     {
                         Export export;
-                        export = new ExportToWeb(true, import.ImportedRows, true, import.DataSource);
-                        if (export.ExportTo())
+                        export = new ExportToWeb(Security.GetWebServiceCredentials().autoEmail, import.ImportedRows, true, import.DataSource);
+                        if (export.ExportTo() && export.ExportSuccess)
                             import.SaveReportHash();
                     }
                 }

@@ -1067,6 +1067,7 @@ namespace MISSync
             // already shows if reading the headings fails.
             mapInfoGroupBox.Visible = false;
             mappingEditGroupBox.Visible = true;
+            mappingEditGroupBox.Bounds = mapInfoGroupBox.Bounds;
 
             ArrayList columnNames = new ArrayList();
             // The Excel branch above sets openAs to XLS, but this switch has no case for it, so

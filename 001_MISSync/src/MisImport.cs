@@ -619,6 +619,7 @@ namespace MISSync
 			string caption = "";
 
 			LogFile.AddLog("Import Log", LogFile.LogLevel.Info);
+			import = null;
 			UpdateProgressRange(0, 100);
 			UpdateProgressBar(step, caption);
 
@@ -820,15 +821,15 @@ namespace MISSync
 			}
 			finally
 			{
-				// The finally block always clears importing and re-enables Save. Upload is enabled
-				// unless the login is local. This runs even when nothing was imported, which
-				// leaves Save and Upload enabled while import.ImportedRows may be empty.
+				// The finally block always clears importing. Save and Upload are enabled only when
+				// the import produced rows, and Upload not when the login is local.
 				importing = false;
 				this.Cursor = Cursors.Default;
 				UpdateRTFBox(feedback.RTFText); 
 				ShowProgressPanel(false);
-				updateSaveButtonEnabled(true);
-				updateUploadButtonEnabled(!Security.LoginIsLocal);
+				bool imported = import != null && import.ImportedRows.Count > 0;
+				updateSaveButtonEnabled(imported);
+				updateUploadButtonEnabled(imported && !Security.LoginIsLocal);
 
 				LogFile.AddLog("Import run completed, Listing import log -----------", LogFile.LogLevel.Info);
 				foreach (string s in feedback.PlainText)

@@ -479,9 +479,7 @@ namespace MISSync
 					this.Cursor = Cursors.WaitCursor;
 					Import ims = new Import();
 					ims.Load();
-					// The empty check reads myOthers while the upload sends ims.OtherList, so the
-					// two lists can differ.
-					if (myOthers.OtherList.Count == 0)
+					if (ims.OtherList.Count == 0)
 					{
 						this.Cursor = Cursors.Default;
 						// Uploading an empty list clears the others on the server, so the user

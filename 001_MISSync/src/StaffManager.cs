@@ -466,9 +466,7 @@ namespace MISSync
 					staffExport.Load();
 					MISSyncCore.Staff.ExportToWeb staffTo = new MISSyncCore.Staff.ExportToWeb(MISSyncCore.Configuration.Security.GetWebServiceCredentials().manualEmail, staffExport.StaffList);
 						staffTo.ExportResults = feedback;
-						// The empty check reads myStaff, while the upload sends
-						// staffExport.StaffList, which was freshly loaded from the store.
-						if (myStaff.StaffList.Count == 0)
+						if (staffExport.StaffList.Count == 0)
 						{
 							this.Cursor = System.Windows.Forms.Cursors.Default;
 							// Answering No returns before the upload and also skips the grid

@@ -481,9 +481,7 @@ namespace MISSync
           MISSyncCore.Visitors.Import exportVis;
           exportVis = new MISSyncCore.Visitors.Import();
           exportVis.Load();
-          // The empty-list warning checks the list held by the form, while the upload sends
-          // exportVis loaded from the store.
-          if(myVisitors.VisitorList.Count == 0)
+          if(exportVis.VisitorList.Count == 0)
           {
             this.Cursor = Cursors.Default;
             if(MessageBox.Show("The visitor list is empty. Uploading it will delete all visitors and others on file. \n Continue?","Empty List",MessageBoxButtons.YesNo,MessageBoxIcon.Stop) == DialogResult.No)

@@ -1439,13 +1439,12 @@ namespace MISSync
 		}
 
 		/// <summary>
-		/// With nothing selected, GetItemText returns an empty string, and that value is passed on
-		/// to DeleteMapping.
+		/// With nothing selected, an empty name is passed on to DeleteMapping.
 		/// </summary>
 		private void deleteMappingButton_Click(object sender, EventArgs e)
 		{
 			// delete the selected mapping
-			Mappings.DeleteMapping(mappingsListBox.GetItemText(mappingsListBox.SelectedItem));
+			Mappings.DeleteMapping(mappingsListBox.SelectedItem == null ? "" : mappingsListBox.GetItemText(mappingsListBox.SelectedItem));
 			mappingsListBox.Items.Remove(mappingsListBox.SelectedItem);
 		}
 		#endregion

@@ -184,14 +184,9 @@ namespace AltaNixServer
             FSMTransitionalProtection;
     }
 
-    public class StaffContainer
+    public class StaffContainer : DinerContainer
     {
-        public string ID;
-        public string ForeName;
-        public string LastName;
         public string DateOfBirth;
-        public string YearGroup;
-        public string ClassGroup;
     }
 
     public class DinerContainer
@@ -218,6 +213,9 @@ namespace AltaNixServer
         /// Replaces the stored records of each record type the document lists with the records it
         /// holds, and counts what was added, edited and deleted. A record without an admission
         /// number or surname is refused; a repeated admission number is kept once, with a warning.
+        /// A document whose records are all refused fails and replaces nothing. The notification
+        /// address each upload gives is added to the org's notifications.txt, in place of sending
+        /// that e-mail.
         /// </summary>
         [WebMethod]
         public ImportResults HandleSimsUpload3(XmlNode XMLData, string userName, string password, string supplierExtID, string notificationEmail, int misId, string MISSyncVersion)
@@ -228,6 +226,7 @@ namespace AltaNixServer
             results.SchoolExtID = supplierExtID;
             List<ErrorInfo> errors = new List<ErrorInfo>();
             List<ErrorInfo> warnings = new List<ErrorInfo>();
+            bool refused = false;
             lock (Store.Lock)
             {
                 Account account = Store.FindAccount(userName, password, supplierExtID);
@@ -241,6 +240,7 @@ namespace AltaNixServer
                 else
                 {
                     results.SchoolName = account.OrgId;
+                    File.AppendAllText(Store.OrgFile(account.OrgId, "notifications.txt"), notificationEmail + Environment.NewLine);
                     XmlNodeList records = root.SelectNodes("Record");
                     results.RecordsProcessed = records.Count;
                     List<string> types = new List<string>();
@@ -252,13 +252,17 @@ namespace AltaNixServer
                         if (!types.Contains(type))
                             warnings.Add(RecordError(3, "Record type " + type + " is not in RecordTypesToProcess", record));
                     }
-                    foreach (string type in types)
-                        StoreRecords(account.OrgId, type, records, results, errors, warnings);
+                    refused = records.Count > 0 && root.SelectNodes("Record[normalize-space(AdmissionNumber) != '' and normalize-space(Surname) != '']").Count == 0;
+                    if (refused)
+                        errors.Add(Error(6, "No record has an admission number and a surname; nothing was replaced"));
+                    else
+                        foreach (string type in types)
+                            StoreRecords(account.OrgId, type, records, results, errors, warnings);
                 }
             }
             results.Errors = errors.ToArray();
             results.Warnings = warnings.ToArray();
-            if (results.SchoolName == null)
+            if (results.SchoolName == null || refused)
                 results.OverallResult = OverallResultValues.Failed;
             else
                 results.OverallResult = errors.Count + warnings.Count > 0 ? OverallResultValues.SuccededWithWarnings : OverallResultValues.Succeeded;
@@ -357,19 +361,7 @@ namespace AltaNixServer
         [return: XmlArrayItem(IsNullable = false)]
         public StaffContainer[] HandleStaffDataRequest(string userName, string password, string supplierExtID)
         {
-            List<StaffContainer> list = new List<StaffContainer>();
-            foreach (XmlNode r in StoredRecords(userName, password, supplierExtID, "STAFF"))
-            {
-                StaffContainer c = new StaffContainer();
-                c.ID = Store.Field(r, "AdmissionNumber");
-                c.ForeName = Store.Field(r, "ChosenName");
-                c.LastName = Store.Field(r, "Surname");
-                c.DateOfBirth = Store.Field(r, "DateOfBirth");
-                c.YearGroup = Store.Field(r, "group_code");
-                c.ClassGroup = Store.Field(r, "RegGroup");
-                list.Add(c);
-            }
-            return list.ToArray();
+            return Diners<StaffContainer>(userName, password, supplierExtID, "STAFF");
         }
 
         [WebMethod]
@@ -397,6 +389,8 @@ namespace AltaNixServer
                 c.LastName = Store.Field(r, "Surname");
                 c.YearGroup = Store.Field(r, "group_code");
                 c.ClassGroup = Store.Field(r, "RegGroup");
+                if (c is StaffContainer)
+                    ((StaffContainer)(object)c).DateOfBirth = Store.Field(r, "DateOfBirth");
                 list.Add(c);
             }
             return list.ToArray();

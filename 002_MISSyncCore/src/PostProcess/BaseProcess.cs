@@ -118,7 +118,7 @@ namespace MISSyncCore.PostProcess
             if (importedRows_filtered == null || importedRows_filtered.Count == 0)
             {
                 LogFile.AddLog("Nothing valid was found.", LogFile.LogLevel.Error);
-                return importedRows;
+                return importedRows_filtered;
             }
 
             return importedRows_filtered;
