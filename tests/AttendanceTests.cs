@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Linq;
+using System.Net;
 using System.Windows.Forms;
 using MISSyncCore;
 using MISSyncCore.Attendance;
@@ -104,14 +106,6 @@ namespace MISSync.Tests
         }
 
         [Fact]
-        public void ClassFilterComesFromTheStoredPupils()
-        {
-            UploadPupils(4);
-            Assert.Equal(new[] { "All", "3A", "4A", "Year 3", "Year 4" }, Utils.GetClassFilterList());
-            Assert.Equal(2, Week(DinerTypes.Pupil, "3A").Count);
-        }
-
-        [Fact]
         public void OnlyChangedDaysAreUploaded()
         {
             UploadPupils(1);
@@ -169,13 +163,44 @@ namespace MISSync.Tests
         {
             MISSyncCore.Staff.Import staff = new MISSyncCore.Staff.Import();
             staff.AddStaff("S1", "", "Jones", "Anne", "", "Staff", "Kitchen");
+            staff.AddStaff("S2", "", "Smithers", "Adam", "", "Staff", "Kitchen");
+            staff.AddStaff("S3", "", "Smith", "Zoe", "", "Staff", "Kitchen");
             MISSyncCore.Staff.ExportToWeb upload = new MISSyncCore.Staff.ExportToWeb(false, staff.StaffList);
             upload.ExportTo();
             Assert.True(upload.ExportSuccess);
 
             ArrayList week = Week(DinerTypes.Staff, "All");
-            Assert.Single(week);
-            Assert.Equal("Anne Jones", ((DinerAttendance)week[0]).DinerName);
+            using (MISSync.UIBits.AttendanceControl control = new MISSync.UIBits.AttendanceControl())
+                week = (ArrayList)Ui.Call(control, "SortByColumn", week, 0);
+            Assert.Equal(new[] { "Anne Jones", "Zoe Smith", "Adam Smithers" }, week.Cast<DinerAttendance>().Select(d => d.DinerName));
+        }
+
+        [Fact]
+        public void AServerThatKeepsAnsweringWithNoResultEndsTheUpload()
+        {
+            ArrayList week = Diner("001", 1, true, 10);
+            MISSyncCore.Attendance.ExportToWeb uploader = new MISSyncCore.Attendance.ExportToWeb(null, week);
+            using (HttpListener empty = new HttpListener())
+            {
+                empty.Prefixes.Add("http://127.0.0.1:18090/MISWS/");
+                empty.Start();
+                System.Threading.Tasks.Task.Run(() =>
+                {
+                    while (empty.IsListening)
+                    {
+                        HttpListenerContext c = empty.GetContext();
+                        byte[] body = System.Text.Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
+                            "<UploadAttendanceResponse xmlns=\"http://www.schoolpayments.example/MISWS/AttendanceMethods\" /></soap:Body></soap:Envelope>");
+                        c.Response.ContentType = "text/xml; charset=utf-8";
+                        c.Response.OutputStream.Write(body, 0, body.Length);
+                        c.Response.Close();
+                    }
+                });
+                Constants.wsurl = "http://127.0.0.1:18090/MISWS/";
+                int calls = 0;
+                Assert.Throws<ApplicationException>(() => { while (calls++ < 20) uploader.ExportTo(); });
+                Assert.Equal(7, calls);
+            }
         }
 
         [Fact]

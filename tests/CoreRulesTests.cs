@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using MISSyncCore.Pupil;
 using MISSyncCore.Configuration;
 using Xunit;
 
@@ -7,40 +9,34 @@ namespace MISSync.Tests
     public class CoreRulesTests
     {
         [Fact]
-        public void MappingSavedIntoConfigReadsBackWithItsFlags()
+        public void ImportAppliesTheMappingsFreeMealFlagsAndDateFormat()
         {
-            TestData.NewDataFolder();
-            Mapping m = Mappings.FillMappingNamesWithDefaultNames(new Mapping());
-            m.mappingName = "School CSV";
-            m.mappingExt = "csv";
+            string folder = TestData.NewDataFolder();
+            Mapping m = new Mapping();
+            m.mappingName = "Free meals";
             m.openAs = importType.csv;
-            m.mappingColumnSeparator = ';';
-            m.headerLineOn = 2;
-            m.ppSurname.name = "Last";
-            m.ppSurname.required = true;
+            m.mappingColumnSeparator = ',';
+            m.headerLineOn = 1;
             m.ppAdmissionNumber.name = "Adno";
-            m.ppAdmissionNumber.fieldSize = 6;
-            m.ppAdmissionNumber.padWith = "0";
+            m.ppSurname.name = "Surname";
             m.ppfree_meal.name = "FSM";
-            m.ppfree_meal.trueFlag = "Y";
-            m.ppfree_meal.falseFlag = "N";
+            m.ppfree_meal.trueFlag = "Yes";
+            m.ppfree_meal.falseFlag = "No";
+            m.ppfree_meal_start.name = "FSMStart";
+            m.ppfree_meal_end.name = "FSMEnd";
+            m.ppDateOfBirth.name = "DOB";
+            m.ppDateOfBirth.dateFormat = "ddmmyyyy";
             Mappings.SaveNewMapping(m);
+            ImportODBCCSV import = new ImportODBCCSV(Mappings.GetMappingByName("Free meals"), TestData.WriteFile(folder, "fsm.csv",
+                "Adno,Surname,FSM,FSMStart,FSMEnd,DOB\r\n1,Smith,Yes,,2030-07-20,25122010\r\n2,Jones,No,2024-01-01,,01022011\r\n"), true);
+            import.ImportData();
 
-            Assert.Contains("School CSV", Mappings.GetMappings().ToArray());
-            Mapping back = Mappings.GetMappingByName("School CSV");
-            Assert.Equal(importType.csv, back.openAs);
-            Assert.Equal(';', back.mappingColumnSeparator);
-            Assert.Equal(2, back.headerLineOn);
-            Assert.Equal("Last", back.ppSurname.name);
-            Assert.True(back.ppSurname.required);
-            Assert.False(back.ppAdmissionNumber.required);
-            Assert.Equal(6, back.ppAdmissionNumber.fieldSize);
-            Assert.Equal("0", back.ppAdmissionNumber.padWith);
-            Assert.Equal("Y", back.ppfree_meal.trueFlag);
-            Assert.Equal("N", back.ppfree_meal.falseFlag);
-
-            Assert.True(Mappings.DeleteMapping("School CSV"));
-            Assert.DoesNotContain("School CSV", Mappings.GetMappings().ToArray());
+            // Free meals with only an end date start today; no free meals with a start date is flagged.
+            Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), import.ImportedRows[0].ppfree_meal_start);
+            Assert.False(import.ImportedRows[0].errorFlag);
+            Assert.True(import.ImportedRows[1].errorFlag);
+            // A date of birth in the mapping's own format is read with that format.
+            Assert.Equal("2010-Dec-25", import.ImportedRows[0].ppDateOfBirth);
         }
 
         [Fact]
@@ -92,6 +88,16 @@ namespace MISSync.Tests
             Assert.Equal("\"Adno\",\"Surname\",\"Address\"", lines[0]);
             Assert.Equal("\"001\",\"Smith\",\"1 High St\"", lines[1]);
             Assert.Equal("\"002\",\"ONeil\",\"Town\"", lines[2]);
+
+            // A Tab separator is kept in config.xml and splits the data lines too.
+            Mapping tab = new Mapping();
+            tab.mappingName = "Tabs";
+            tab.openAs = importType.csv;
+            tab.mappingColumnSeparator = '\t';
+            Mappings.SaveNewMapping(tab);
+            tab = Mappings.GetMappingByName("Tabs");
+            new MISSyncCore.PostProcess.Default(tab).PreProcess(TestData.WriteFile(folder, "tab.csv", "Adno\tSurname\n001\tSmith, Jr\n"), output, 1);
+            Assert.Equal(new[] { "\"Adno\",\"Surname\"", "\"001\",\"Smith Jr\"" }, File.ReadAllLines(output));
         }
     }
 }

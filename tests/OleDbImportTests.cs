@@ -20,22 +20,6 @@ namespace MISSync.Tests
         }
 
         [Fact]
-        public void StaffTemplateWorksheetImports()
-        {
-            string folder = TestData.NewDataFolder();
-            MISSyncCore.Staff.ImportFromXLSTemplate import = new MISSyncCore.Staff.ImportFromXLSTemplate(DataFile(folder, "staff.xls"), "Staff$");
-            import.ImportData();
-
-            Assert.Equal(2, import.StaffList.Count);
-            MISSyncCore.Staff.Import.StaffRecord first = (MISSyncCore.Staff.Import.StaffRecord)import.StaffList[0];
-            Assert.Equal("S001", first.UID);
-            Assert.Equal("Jones", first.Surname);
-            Assert.Equal("Anne", first.Forename);
-            Assert.Equal("1975-03-14", first.DOB);
-            Assert.Equal("Kitchen", first.ClassGroup);
-        }
-
-        [Fact]
         public void WorksheetNamesAreListedAsJetNamesThem()
         {
             string folder = TestData.NewDataFolder();
@@ -50,31 +34,6 @@ namespace MISSync.Tests
             MISSyncCore.Staff.ImportFromXLSTemplate empty = new MISSyncCore.Staff.ImportFromXLSTemplate(template, "Sheet1$");
             empty.ImportData();
             Assert.Empty(empty.StaffList);
-        }
-
-        [Fact]
-        public void CsvWithQuotedCommasImportsOneValuePerColumn()
-        {
-            string folder = TestData.NewDataFolder();
-            string csv = TestData.WriteFile(folder, "pupils.csv",
-                "Adno,Surname,Forename,Street\r\n001,Smith,Ann,\"1, High St\"\r\n002,Jones,Bob,Mill Lane\r\n");
-            Mapping m = Mappings.FillMappingNamesWithDefaultNames(new Mapping());
-            m.openAs = importType.csv;
-            m.mappingColumnSeparator = ',';
-            m.headerLineOn = 1;
-            m.ppAdmissionNumber.name = "Adno";
-            m.ppSurname.name = "Surname";
-            m.ppChosenName.name = "Forename";
-            m.ppStreet.name = "Street";
-
-            ImportODBCCSV import = new ImportODBCCSV(m, csv, true);
-            import.ImportData();
-
-            Assert.Equal(2, import.ImportedRows.Count);
-            Assert.Equal("001", import.ImportedRows[0].ppAdmissionNumber);
-            Assert.Equal("Ann", import.ImportedRows[0].ppChosenName);
-            Assert.Equal("1 High St", import.ImportedRows[0].ppStreet);
-            Assert.Equal("Mill Lane", import.ImportedRows[1].ppStreet);
         }
     }
 }

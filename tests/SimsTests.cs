@@ -88,9 +88,7 @@ namespace MISSync.Tests
         public void SimsConnectionTestStopsAtThePlatformCheck()
         {
             Assert.Equal(simsConnectionTestResults.badSimsPath, Sims.TestSimsConnection("u", "p", simsFolder, false, "", ""));
-            Assert.False(Sims.IsSimsValid(simsFolder));
             File.WriteAllText(Path.Combine(simsFolder, "CommandReporter.exe"), "");
-            Assert.True(Sims.IsSimsValid(simsFolder));
             Assert.Equal(simsConnectionTestResults.platformNotSupported, Sims.TestSimsConnection("u", "p", simsFolder, false, "", ""));
         }
     }

@@ -84,8 +84,9 @@ namespace MISSync
 		#endregion
 
 		/// <summary>
-		/// Turns off SIMS attendance when SIMS is not the selected MIS, or when any of its
-		/// credentials is empty. The diner type is set whichever branch runs.
+		/// Turns off SIMS attendance when SIMS is not the selected MIS, or when its location, or
+		/// (without a trusted login) its user name or password, is empty. The diner type is set
+		/// whichever branch runs.
 		/// </summary>
 		private void PupilAttendance_Load(object sender, System.EventArgs e)
 		{
@@ -94,8 +95,8 @@ namespace MISSync
 			{
 				this.attendanceControl.DisableSIMS();
 			}
-			else if ((simsCred.username == "") ||
-				(simsCred.password == "") ||
+			else if ((!simsCred.useTrustedLogin && (simsCred.username == "" ||
+				simsCred.password == "")) ||
 				(simsCred.installationPath == ""))
 			{
 				MessageBox.Show(this,

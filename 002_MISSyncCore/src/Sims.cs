@@ -279,7 +279,7 @@ namespace MISSyncCore
             /// Windows command-line parsing rules. Backslashes count as literal unless a double
             /// quote follows them.
             /// </summary>
-            private static string QuoteArgument(string value)
+            internal static string QuoteArgument(string value)
             {
                 // A null value is sent as an empty quoted argument ("") rather than left out, so
                 // each switch still has a value.

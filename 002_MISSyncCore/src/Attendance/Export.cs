@@ -230,9 +230,8 @@ namespace MISSyncCore.Attendance
         /// </summary>
         public override void ExportTo()
         {
-            // The retry count is reset on every call, so it limits retries within a single call
-            // only.
-            this.numberOfUploadRetries = 0;
+            // Retries are counted across the calls of one upload, and reset when a batch is
+            // accepted.
             ArrayList toUpload = new ArrayList();
 
             // Clamps the batch to what is left, so the last batch never reads past the end of
@@ -263,6 +262,7 @@ namespace MISSyncCore.Attendance
             if (results.resendBatch == false)
             {
                 arrayPosition += this.nextBatchNumber;
+                this.numberOfUploadRetries = 0;
             }
 
             // The server decides the size of the next batch. The first batch is at most 10

@@ -154,8 +154,9 @@ namespace MISSyncCore.Attendance
 
                 AttendanceRecord m = new AttendanceRecord();
                 d.DinerName = w.dinerFirstName + " " + w.dinerLastName;
-                // The sort key is surname then forename, with no separator between them.
-                d.SortBy = w.dinerLastName + w.dinerFirstName;
+                // The sort key is surname then forename, separated so "Smith Zoe" comes before
+                // "Smithers Adam".
+                d.SortBy = w.dinerLastName + " " + w.dinerFirstName;
                 d.DinerYearGroup = w.yearGroup;
                 d.DinerRegistrationGroup = w.regGroup;
                 m.MealType = w.mondayMealId;

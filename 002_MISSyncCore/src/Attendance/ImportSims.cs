@@ -115,14 +115,14 @@ namespace MISSyncCore.Attendance
 				}
 				else
 				{
-					cmdArgs = "/USER:" + sims.username  + " /PASSWORD:" + sims.password;
+					cmdArgs = "/USER:" + Configuration.Sims.QuoteArgument(sims.username)  + " /PASSWORD:" + Configuration.Sims.QuoteArgument(sims.password);
 					if(sims.serverName != null && sims.serverName != "")
 					{
-						cmdArgs = cmdArgs + " /SERVERNAME:" + sims.serverName;
+						cmdArgs = cmdArgs + " /SERVERNAME:" + Configuration.Sims.QuoteArgument(sims.serverName);
 					}
 					if(sims.databaseName != null && sims.databaseName != "")
 					{
-						cmdArgs = cmdArgs + " /DATABASENAME:" + sims.databaseName;
+						cmdArgs = cmdArgs + " /DATABASENAME:" + Configuration.Sims.QuoteArgument(sims.databaseName);
 					}
 				}
 
@@ -139,7 +139,7 @@ namespace MISSyncCore.Attendance
 				reporterProcess.FileName = sims.SimsAPIPath + "\\CommandReporter.exe";
 				// The report's standard output is parsed as XML, so /QUIET must stay; any extra
 				// text on stdout would break doc.Load.
-				reporterProcess.Arguments = cmdArgs  + " /REPORT:" + reportName + " " + GenerateParams() + " /QUIET";
+				reporterProcess.Arguments = cmdArgs  + " /REPORT:" + Configuration.Sims.QuoteArgument(reportName) + " " + GenerateParams() + " /QUIET";
 				reporterProcess.UseShellExecute = false;
 				reporterProcess.RedirectStandardOutput = true;
 				reporterProcess.CreateNoWindow = true;
@@ -546,7 +546,7 @@ namespace MISSyncCore.Attendance
 					currentAttRec.DinerYearGroup = aw.YearGroup;
 					currentAttRec.DinerRegistrationGroup = aw.RegGroup;
 					currentAttRec.MealEvents = new ArrayList();
-					currentAttRec.SortBy = aw.PupilLastName + aw.PupilFirstName;
+					currentAttRec.SortBy = aw.PupilLastName + " " + aw.PupilFirstName;
 				}
 
 				currentAttRec.MealEvents.Add(monday);

@@ -395,6 +395,8 @@ namespace MISSyncCore.Configuration
             }
             XmlElement columnSeparatorEl = xmlDoc.CreateElement("columnseparator");
             columnSeparatorEl.InnerText = newMapping.mappingColumnSeparator.ToString();
+            // A Tab separator is whitespace, which is kept only where xml:space says so.
+            columnSeparatorEl.SetAttribute("xml:space", "preserve");
             importTypeEl.AppendChild(columnSeparatorEl);
 
             if (newMapping.xmlRecTag != null)

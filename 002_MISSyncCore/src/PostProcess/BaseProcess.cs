@@ -69,8 +69,7 @@ namespace MISSyncCore.PostProcess
                     // now make record specific decisions
                     if (record_validityState != ValidityStates.Blank)
                     {
-                        // Compares against the literal "T", not the mapped trueFlag that isValid
-                        // uses, so the two checks agree only when trueFlag is "T".
+                        // The importers have already turned the mapped flags into "T"/"F".
                         if (importedLine.ppfree_meal == "T" && importedLine.ppfree_meal_start == "")
                         {
                             record_validityState = ValidityStates.Invalid;
@@ -215,20 +214,20 @@ namespace MISSyncCore.PostProcess
 
                 // With the free-meal flag false, any start or end date makes the record Invalid;
                 // the flag and its dates must agree.
-                if (importedLine.ppfree_meal == colMap.ppfree_meal.falseFlag)
+                if (importedLine.ppfree_meal == "F")
                     if (importedLine.ppfree_meal_start != "" || importedLine.ppfree_meal_end != "")
                         result = ValidityStates.Invalid;
 
                 // With the flag true, at least one date is needed. If only the end date is given,
                 // the start date is filled in below instead of rejecting the record.
-                if (importedLine.ppfree_meal == colMap.ppfree_meal.trueFlag
+                if (importedLine.ppfree_meal == "T"
                     && importedLine.ppfree_meal_start == ""
                     && importedLine.ppfree_meal_end == "")
                     result = ValidityStates.Invalid;
 
                 // Fills in today's date in the same yyyy-MM-dd form StdChecks produces, so an end
                 // date alone still gives a complete period.
-                if (importedLine.ppfree_meal == colMap.ppfree_meal.trueFlag
+                if (importedLine.ppfree_meal == "T"
                     && importedLine.ppfree_meal_start == ""
                     && importedLine.ppfree_meal_end != "")
                     importedLine.ppfree_meal_start = DateTime.Today.ToString("yyyy-MM-dd");

@@ -39,9 +39,11 @@ namespace MISSyncCore.PostProcess
                         for (int i = 0; i < headerLineIsOn - 1; i++)
                             line = reader.ReadLine();
 
-                        // Splits only on commas followed by an even number of quotes, so commas
-                        // inside quoted values do not start a new field.
-                        var regex = new Regex(",(?=(?:[^\"]*\"[^\"]*\")*(?![^\"]*\"))");
+                        // Splits only on the mapping's separator (a comma when none is set) followed
+                        // by an even number of quotes, so separators inside quoted values do not
+                        // start a new field.
+                        string separator = Regex.Escape((colMap.mappingColumnSeparator == '\0' ? ',' : colMap.mappingColumnSeparator).ToString());
+                        var regex = new Regex(separator + "(?=(?:[^\"]*\"[^\"]*\")*(?![^\"]*\"))");
 
                         while ((line = reader.ReadLine()) != null)
                         {

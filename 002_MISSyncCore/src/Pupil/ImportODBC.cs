@@ -207,9 +207,10 @@ namespace MISSyncCore.Pupil
 
         /// <summary>
         /// Parses with the current culture, so "03/04/2010" means the 3rd of April in en-GB. The
-        /// result is yyyy-MM-dd, or empty if it cannot be parsed.
+        /// result is yyyy-MM-dd, or empty if it cannot be parsed; a value the mapping gives a date
+        /// format for is then left as it is, for the post-process that applies that format.
         /// </summary>
-        private static string FormatDate(string field)
+        private static string FormatDate(string field, MappedField mappedField)
         {
             try
             {
@@ -229,7 +230,7 @@ namespace MISSyncCore.Pupil
             }
             catch (Exception)
             {
-                return string.Empty;
+                return string.IsNullOrEmpty(mappedField.dateFormat) ? string.Empty : field;
             }
         }
 
@@ -451,7 +452,7 @@ namespace MISSyncCore.Pupil
                     newRow.ppApartment = GetField(row, colMap.ppApartment);
                     newRow.ppChosenName = GetField(row, colMap.ppChosenName);
                     newRow.ppCounty = GetField(row, colMap.ppCounty);
-                    newRow.ppDateOfBirth = FormatDate(GetField(row, colMap.ppDateOfBirth));
+                    newRow.ppDateOfBirth = FormatDate(GetField(row, colMap.ppDateOfBirth), colMap.ppDateOfBirth);
                     newRow.ppDistrict = GetField(row, colMap.ppDistrict);
                     newRow.ppgroup_code = GetField(row, colMap.ppgroup_code);
                     newRow.ppgroup_code1 = GetField(row, colMap.ppgroup_code1);
@@ -468,8 +469,8 @@ namespace MISSyncCore.Pupil
                     newRow.ppUPN = GetField(row, colMap.ppUPN);
                     newRow.ppDiet = GetField(row, colMap.ppDiet);
                     newRow.ppfree_meal = GetBooleanField(row, colMap.ppfree_meal, out heeranddis);
-                    newRow.ppfree_meal_start = FormatDate(GetField(row, colMap.ppfree_meal_start));
-                    newRow.ppfree_meal_end = FormatDate(GetField(row, colMap.ppfree_meal_end));
+                    newRow.ppfree_meal_start = FormatDate(GetField(row, colMap.ppfree_meal_start), colMap.ppfree_meal_start);
+                    newRow.ppfree_meal_end = FormatDate(GetField(row, colMap.ppfree_meal_end), colMap.ppfree_meal_end);
                     // Ethnicity and religion are never read from ODBC sources, even when they are
                     // mapped.
                     newRow.ppEthnicity = string.Empty;

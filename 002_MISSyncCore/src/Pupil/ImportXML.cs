@@ -68,9 +68,15 @@ namespace MISSyncCore.Pupil {
 								// "2015-09-03".
 								ppr.ppDateOfBirth = Convert.ToDateTime(nodeValue).ToString("yyyy-MM-dd");
 							} catch {
-								feedback.AddText(colMap.ppDateOfBirth.name + " invalid date format.");
-								LogFile.AddLog(colMap.ppDateOfBirth.name + " invalid date format.", LogFile.LogLevel.Warning);
-								ppr.ppDateOfBirth = "";
+								// A value the mapping gives a date format for is left to the post-process
+								// that applies that format.
+								if (!string.IsNullOrEmpty(colMap.ppDateOfBirth.dateFormat)) {
+									ppr.ppDateOfBirth = nodeValue;
+								} else {
+									feedback.AddText(colMap.ppDateOfBirth.name + " invalid date format.");
+									LogFile.AddLog(colMap.ppDateOfBirth.name + " invalid date format.", LogFile.LogLevel.Warning);
+									ppr.ppDateOfBirth = "";
+								}
 							}
 						}
 						if (colMap.ppDistrict.name != null && colMap.ppDistrict.name == nodeName) {
@@ -100,18 +106,30 @@ namespace MISSyncCore.Pupil {
 							try {
 								ppr.ppfree_meal_start = Convert.ToDateTime(nodeValue).ToString("yyyy-MM-dd");
 							} catch {
-								feedback.AddText(colMap.ppfree_meal_start.name + " invalid date format.");
-								LogFile.AddLog(colMap.ppfree_meal_start.name + " invalid date format.", LogFile.LogLevel.Warning);
-								ppr.ppfree_meal_start = "";
+								// A value the mapping gives a date format for is left to the post-process
+								// that applies that format.
+								if (!string.IsNullOrEmpty(colMap.ppfree_meal_start.dateFormat)) {
+									ppr.ppfree_meal_start = nodeValue;
+								} else {
+									feedback.AddText(colMap.ppfree_meal_start.name + " invalid date format.");
+									LogFile.AddLog(colMap.ppfree_meal_start.name + " invalid date format.", LogFile.LogLevel.Warning);
+									ppr.ppfree_meal_start = "";
+								}
 							}
 						}
 						if (colMap.ppfree_meal_end.name != null && colMap.ppfree_meal_end.name == nodeName) {
 							try {
 								ppr.ppfree_meal_end = Convert.ToDateTime(nodeValue).ToString("yyyy-MM-dd");
 							} catch {
-								feedback.AddText(colMap.ppfree_meal_end.name + " invalid date format.");
-								LogFile.AddLog(colMap.ppfree_meal_end.name + " invalid date format.", LogFile.LogLevel.Warning);
-								ppr.ppfree_meal_end = "";
+								// A value the mapping gives a date format for is left to the post-process
+								// that applies that format.
+								if (!string.IsNullOrEmpty(colMap.ppfree_meal_end.dateFormat)) {
+									ppr.ppfree_meal_end = nodeValue;
+								} else {
+									feedback.AddText(colMap.ppfree_meal_end.name + " invalid date format.");
+									LogFile.AddLog(colMap.ppfree_meal_end.name + " invalid date format.", LogFile.LogLevel.Warning);
+									ppr.ppfree_meal_end = "";
+								}
 							}
 						}
 						if (colMap.ppGender.name != null && colMap.ppGender.name == nodeName) {

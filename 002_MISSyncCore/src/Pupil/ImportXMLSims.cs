@@ -38,14 +38,12 @@ namespace MISSyncCore.Pupil {
 				if (credentials.useTrustedLogin) {
 					loginstr = "/TRUSTED";
 				} else {
-					// The username and password are passed on the command line without quoting, so
-					// values containing spaces split into separate arguments.
-					loginstr = "/USER:" + credentials.username + " /PASSWORD:" + credentials.password;
+					loginstr = "/USER:" + Sims.QuoteArgument(credentials.username) + " /PASSWORD:" + Sims.QuoteArgument(credentials.password);
 					if (credentials.serverName != null && credentials.serverName != "") {
-						loginstr = loginstr + " /SERVERNAME:" + credentials.serverName;
+						loginstr = loginstr + " /SERVERNAME:" + Sims.QuoteArgument(credentials.serverName);
 					}
 					if (credentials.databaseName != null && credentials.databaseName != "") {
-						loginstr = loginstr + " /DATABASENAME:" + credentials.databaseName;
+						loginstr = loginstr + " /DATABASENAME:" + Sims.QuoteArgument(credentials.databaseName);
 					}
 				}
 				string reportName = "";
@@ -57,7 +55,7 @@ namespace MISSyncCore.Pupil {
 				}
 				Process proc = Process.Start(new ProcessStartInfo {
 					FileName = credentials.SimsAPIPath + "\\CommandReporter.exe",
-					Arguments = loginstr + " /REPORT:" + reportName + " /QUIET",
+					Arguments = loginstr + " /REPORT:" + Sims.QuoteArgument(reportName) + " /QUIET",
 					UseShellExecute = false,
 					RedirectStandardOutput = true,
 					CreateNoWindow = true

@@ -38,17 +38,17 @@ namespace MISSyncCore.Pupil {
 			if (credentials.useTrustedLogin) {
 				loginstr = "/TRUSTED";
 			} else {
-				loginstr = "/USER:" + credentials.username + " /PASSWORD:" + credentials.password;
+				loginstr = "/USER:" + Sims.QuoteArgument(credentials.username) + " /PASSWORD:" + Sims.QuoteArgument(credentials.password);
 				if (credentials.serverName != null && credentials.serverName != "") {
-					loginstr = loginstr + " /SERVERNAME:" + credentials.serverName;
+					loginstr = loginstr + " /SERVERNAME:" + Sims.QuoteArgument(credentials.serverName);
 				}
 				if (credentials.databaseName != null && credentials.databaseName != "") {
-					loginstr = loginstr + " /DATABASENAME:" + credentials.databaseName;
+					loginstr = loginstr + " /DATABASENAME:" + Sims.QuoteArgument(credentials.databaseName);
 				}
 			}
 			Process proc = Process.Start(new ProcessStartInfo {
 				FileName = credentials.SimsAPIPath + "\\CommandReporter.exe",
-				Arguments = loginstr + " /REPORT:" + credentials.phonesReportName + " /QUIET",
+				Arguments = loginstr + " /REPORT:" + Sims.QuoteArgument(credentials.phonesReportName) + " /QUIET",
 				UseShellExecute = false,
 				RedirectStandardOutput = true,
 				CreateNoWindow = true

@@ -157,171 +157,83 @@ namespace MISSyncCore.TALVORIA {
         MIS,
     }
     
-[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
     public delegate void HandleSimsUploadCompletedEventHandler(object sender, HandleSimsUploadCompletedEventArgs e);
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
     public class HandleSimsUploadCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal HandleSimsUploadCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        public ImportResults Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((ImportResults)(this.results[0]));
-            }
         }
     }
     
-[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
     public delegate void HandleSimsUpload2CompletedEventHandler(object sender, HandleSimsUpload2CompletedEventArgs e);
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
     public class HandleSimsUpload2CompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal HandleSimsUpload2CompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        public ImportResults Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((ImportResults)(this.results[0]));
-            }
         }
     }
     
-[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
     public delegate void HandleSimsUploadLogicServicesCompletedEventHandler(object sender, HandleSimsUploadLogicServicesCompletedEventArgs e);
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
     public class HandleSimsUploadLogicServicesCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal HandleSimsUploadLogicServicesCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        public ImportResults Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((ImportResults)(this.results[0]));
-            }
         }
     }
     
-[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
     public delegate void HandleSimsUpload3CompletedEventHandler(object sender, HandleSimsUpload3CompletedEventArgs e);
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
     public class HandleSimsUpload3CompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal HandleSimsUpload3CompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        public ImportResults Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((ImportResults)(this.results[0]));
-            }
         }
     }
     
-[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
     public delegate void HandleReportDownloadCompletedEventHandler(object sender, HandleReportDownloadCompletedEventArgs e);
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
     public class HandleReportDownloadCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal HandleReportDownloadCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        public ReportContainer Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((ReportContainer)(this.results[0]));
-            }
         }
     }
     
-[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
     public delegate void HandleStaffDataRequestCompletedEventHandler(object sender, HandleStaffDataRequestCompletedEventArgs e);
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
     public class HandleStaffDataRequestCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal HandleStaffDataRequestCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        public StaffContainer[] Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((StaffContainer[])(this.results[0]));
-            }
         }
     }
     
-[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
     public delegate void HandleVisitorDataRequestCompletedEventHandler(object sender, HandleVisitorDataRequestCompletedEventArgs e);
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
     public class HandleVisitorDataRequestCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal HandleVisitorDataRequestCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        public VisitorContainer[] Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((VisitorContainer[])(this.results[0]));
-            }
         }
     }
     
-[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
     public delegate void HandleOtherDataRequestCompletedEventHandler(object sender, HandleOtherDataRequestCompletedEventArgs e);
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.3761.0")]
     public class HandleOtherDataRequestCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal HandleOtherDataRequestCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        public OtherContainer[] Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((OtherContainer[])(this.results[0]));
-            }
         }
     }
 }
