@@ -62,22 +62,7 @@ namespace MISSyncCore.Pupil {
 							ppr.ppCounty = nodeValue;
 						}
 						if (colMap.ppDateOfBirth.name != null && colMap.ppDateOfBirth.name == nodeName) {
-							try {
-								// Dates are parsed with the current culture and stored as ISO
-								// text, e.g. "03/09/2015" read with a UK culture becomes
-								// "2015-09-03".
-								ppr.ppDateOfBirth = Convert.ToDateTime(nodeValue).ToString("yyyy-MM-dd");
-							} catch {
-								// A value the mapping gives a date format for is left to the post-process
-								// that applies that format.
-								if (!string.IsNullOrEmpty(colMap.ppDateOfBirth.dateFormat)) {
-									ppr.ppDateOfBirth = nodeValue;
-								} else {
-									feedback.AddText(colMap.ppDateOfBirth.name + " invalid date format.");
-									LogFile.AddLog(colMap.ppDateOfBirth.name + " invalid date format.", LogFile.LogLevel.Warning);
-									ppr.ppDateOfBirth = "";
-								}
-							}
+							ppr.ppDateOfBirth = ReadDate(nodeValue, colMap.ppDateOfBirth);
 						}
 						if (colMap.ppDistrict.name != null && colMap.ppDistrict.name == nodeName) {
 							ppr.ppDistrict = nodeValue;
@@ -103,34 +88,10 @@ namespace MISSyncCore.Pupil {
 							}
 						}
 						if (colMap.ppfree_meal_start.name != null && colMap.ppfree_meal_start.name == nodeName) {
-							try {
-								ppr.ppfree_meal_start = Convert.ToDateTime(nodeValue).ToString("yyyy-MM-dd");
-							} catch {
-								// A value the mapping gives a date format for is left to the post-process
-								// that applies that format.
-								if (!string.IsNullOrEmpty(colMap.ppfree_meal_start.dateFormat)) {
-									ppr.ppfree_meal_start = nodeValue;
-								} else {
-									feedback.AddText(colMap.ppfree_meal_start.name + " invalid date format.");
-									LogFile.AddLog(colMap.ppfree_meal_start.name + " invalid date format.", LogFile.LogLevel.Warning);
-									ppr.ppfree_meal_start = "";
-								}
-							}
+							ppr.ppfree_meal_start = ReadDate(nodeValue, colMap.ppfree_meal_start);
 						}
 						if (colMap.ppfree_meal_end.name != null && colMap.ppfree_meal_end.name == nodeName) {
-							try {
-								ppr.ppfree_meal_end = Convert.ToDateTime(nodeValue).ToString("yyyy-MM-dd");
-							} catch {
-								// A value the mapping gives a date format for is left to the post-process
-								// that applies that format.
-								if (!string.IsNullOrEmpty(colMap.ppfree_meal_end.dateFormat)) {
-									ppr.ppfree_meal_end = nodeValue;
-								} else {
-									feedback.AddText(colMap.ppfree_meal_end.name + " invalid date format.");
-									LogFile.AddLog(colMap.ppfree_meal_end.name + " invalid date format.", LogFile.LogLevel.Warning);
-									ppr.ppfree_meal_end = "";
-								}
-							}
+							ppr.ppfree_meal_end = ReadDate(nodeValue, colMap.ppfree_meal_end);
 						}
 						if (colMap.ppGender.name != null && colMap.ppGender.name == nodeName) {
 							ppr.ppGender = nodeValue;
@@ -244,6 +205,23 @@ namespace MISSyncCore.Pupil {
 			} finally {
 				// The temporary file is removed whether or not the import succeeded.
 				RemoveTempFile();
+			}
+		}
+		/// <summary>
+		/// Dates are parsed with the current culture and stored as ISO text, e.g. "03/09/2015"
+		/// read with a UK culture becomes "2015-09-03". A value that does not parse is left as it
+		/// is when the mapping gives a date format for it, for the post-process that applies that
+		/// format; otherwise it is reported and blanked.
+		/// </summary>
+		private string ReadDate(string nodeValue, MappedField field) {
+			try {
+				return Convert.ToDateTime(nodeValue).ToString("yyyy-MM-dd");
+			} catch {
+				if (!string.IsNullOrEmpty(field.dateFormat))
+					return nodeValue;
+				feedback.AddText(field.name + " invalid date format.");
+				LogFile.AddLog(field.name + " invalid date format.", LogFile.LogLevel.Warning);
+				return "";
 			}
 		}
 		/// <summary>
