@@ -46,8 +46,7 @@ namespace MISSyncCore.PostProcess
 
         /// <summary>
         /// Returns the checked rows with blank rows removed and failed rows kept but flagged with
-        /// errorFlag. On an exception, or when nothing is left, it returns the input list
-        /// unchanged.
+        /// errorFlag. On an exception it returns the input list unchanged.
         /// </summary>
         public SortableBindingList<Pupil.Import.ppRecord> PostProcess(SortableBindingList<Pupil.Import.ppRecord> importedRows)
         {
