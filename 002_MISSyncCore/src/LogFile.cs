@@ -13,7 +13,7 @@ namespace MISSyncCore
         /// Static collection containing the history of all entries to the log file
         /// Used by the UI to lookup to see what has been logged in this particular instance
         /// </summary>
-        private static ArrayList logHistory;
+        private static ArrayList logHistory = new ArrayList();
         private static string logName;
 
         /// <summary>
@@ -88,12 +88,17 @@ namespace MISSyncCore
                 //add to the collection of log lines
                 logHistory.Add(logLevel);
                 //write the log line t the file
-                tw.WriteLine(logLevel);
-                tw.Close();
+                try
+                {
+                    tw.WriteLine(logLevel);
+                }
+                finally
+                {
+                    tw.Close();
+                }
             }
             catch(Exception ex) 
             {
-                logHistory = new ArrayList();
                 logHistory.Add(ex.Message);
                 throw;
             }

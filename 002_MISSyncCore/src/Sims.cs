@@ -82,6 +82,11 @@ namespace MISSyncCore
                             SaveReportName(reportName, parentReportName, preadReportName, phonesReportName);
 
                         }
+                        else
+                        {
+                            LogFile.AddLog("Report was not installed.", LogFile.LogLevel.Warning);
+                            return "Report was not installed.";
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -269,9 +274,11 @@ namespace MISSyncCore
                 psi.CreateNoWindow = true;
                 Process p = Process.Start(psi);
                 StreamReader sOut = p.StandardOutput;
-                // The output is only read after the process has exited.
+                // The output is read to its end before waiting, so a full pipe cannot stall the
+                // importer.
+                string output = sOut.ReadToEnd();
                 p.WaitForExit();
-                return sOut.ReadToEnd();
+                return output;
             }
 
             /// <summary>
@@ -956,8 +963,8 @@ namespace MISSyncCore
                         psi.CreateNoWindow = true;
                         Process p = Process.Start(psi);
                         sOut = p.StandardOutput;
-                        p.WaitForExit();
                         string toLog = sOut.ReadToEnd();
+                        p.WaitForExit();
                         // As with the main report, the version and name are stored only when the
                         // importer reports success.
                         if (toLog.IndexOf("Report Definition Successfully Imported") > 0)

@@ -172,9 +172,8 @@ namespace MISSyncCore.Attendance
                                 {
                                     if (mealEvent.Attended != attendanceRow.Attended || mealEvent.MealType != attendanceRow.MealType)
                                     {
-                                        // A merged row with meal type 0 is never uploaded from
-                                        // this branch, so clearing a meal locally sends nothing
-                                        // for that day.
+                                        // A merged row with meal type 0 has no meal to send; the
+                                        // old meal is taken back instead (see the else below).
                                         if (attendanceRow.MealType != 0)
                                         {
                                             // We are dealing with a legitimate attendance change in the AltaNix dataset...
@@ -202,6 +201,11 @@ namespace MISSyncCore.Attendance
                                                     StoreMealEventForUpload(onlineDinner.DinerID, attendanceRow, false);
                                                 }
                                             }
+                                        }
+                                        else if (mealEvent.MealType != 0)
+                                        {
+                                            // The meal was cleared, so the old one is removed.
+                                            StoreMealEventForUpload(onlineDinner.DinerID, mealEvent, true);
                                         }
                                     }
                                 }

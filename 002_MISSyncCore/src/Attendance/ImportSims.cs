@@ -301,7 +301,7 @@ namespace MISSyncCore.Attendance
 						else
 						{
 							// remove any non-selected groups.
-							if((rg == f && !getYearGroups) || ((yg == f && getYearGroups)) || (yg == "Year  " + f && getYearGroups) || f == "All")
+							if((rg == f && !getYearGroups) || ((yg == f && getYearGroups)) || (yg == "Year " + f && getYearGroups) || f == "All")
 							{
 								StoreRecord(currentPupilId, currentPupilPattern, mark, am, date, firstName, lastName, yg, rg);
 							}
@@ -623,7 +623,7 @@ namespace MISSyncCore.Attendance
 			}
 			else if(day.AM == MarkType.Unknown)
 			{
-				returnVal.Attended = false;
+				returnVal.Attended = (day.PM == MarkType.Present);
 			}
 			else if(day.PM == MarkType.Unknown)
 			{

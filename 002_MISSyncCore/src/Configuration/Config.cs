@@ -122,8 +122,8 @@ namespace MISSyncCore.Configuration
           try
           {
             //find registry entry in HCKU
-              c = Registry.CurrentUser
-                      .CreateSubKey(@"Software\AltaNix\" + Constants.AutoUpdateAppTag).GetValue("ConfigLocation").ToString(); 
+              using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\AltaNix\" + Constants.AutoUpdateAppTag))
+                  c = key.GetValue("ConfigLocation").ToString(); 
           }
           catch 
           {
@@ -159,8 +159,8 @@ namespace MISSyncCore.Configuration
                   }
 
                   //change registry entry in HCKU
-                  Registry.CurrentUser
-                      .CreateSubKey(@"Software\AltaNix\" + Constants.AutoUpdateAppTag).SetValue("ConfigLocation", val);
+                  using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\AltaNix\" + Constants.AutoUpdateAppTag))
+                      key.SetValue("ConfigLocation", val);
                   
                   // Every path property in Constants derives from this value, so config, passwd,
                   // log and temp paths all switch at once from here on.
@@ -176,8 +176,8 @@ namespace MISSyncCore.Configuration
         /// <summary>
         /// Migrates credentials from the older layout. It reads the encrypted webservice and sims
         /// values from the password file and the plain values from config.xml, rewrites the
-        /// password file, and saves each value through Security. Every error is swallowed, so a
-        /// partial migration can leave some values unsaved.
+        /// password file, and saves each value through Security. Every error is swallowed; one
+        /// after the password file was rewritten is logged and puts the old file back.
         /// </summary>
         public static void UpdateConfig()
         {
@@ -187,11 +187,14 @@ namespace MISSyncCore.Configuration
             proxyusername = proxypassword = proxyurl = proxyport = notifyemail = "";
             bool autoemail, manualemail;
             autoemail = manualemail = false;
+            string oldPasswordFile = null;
+            bool templateSaved = false;
 
             try
             {
                 XmlDocument doc = new XmlDocument();
-                doc.LoadXml(Security.LoadPasswordFile());
+                oldPasswordFile = Security.LoadPasswordFile();
+                doc.LoadXml(oldPasswordFile);
                 if (File.Exists("C:\\cfgin.xml"))
                     File.Delete("C:\\cfgin.xml");
 
@@ -296,6 +299,7 @@ namespace MISSyncCore.Configuration
                         "\t\t<pppassword></pppassword>" +
                         "\t</guiless>" +
                    "</config>");
+                    templateSaved = true;
 
                     if (proxyurl.IndexOf(":") > 0)
                     {
@@ -350,8 +354,15 @@ namespace MISSyncCore.Configuration
                     File.Delete("C:\\cfgout.xml");
 
             }
-            catch
+            catch (Exception e)
             {
+                // Once the blank template is written, a failure puts the old password file back,
+                // so its credentials are kept and the migration runs again at the next start.
+                if (templateSaved)
+                {
+                    LogFile.AddLog(e);
+                    Security.SavePasswordFile(oldPasswordFile);
+                }
             }
         }
         #endregion

@@ -441,10 +441,10 @@ namespace MISSyncCore.Configuration
 			{
 				StreamReader sr = File.OpenText(Constants.PasswdFile);
 				xmlString = sr.ReadToEnd();
+				sr.Close();
 				// The whole file is one encrypted block. It is decrypted before being parsed as
 				// XML, matching SavePasswordFile, which encrypts the full document text.
 				xmlString = Encryption.Decrypt(xmlString);
-				sr.Close();
 			}
 			else
 			{

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace MISSyncCore.PostProcess
 {
@@ -22,9 +24,9 @@ namespace MISSyncCore.PostProcess
         protected Configuration.Mapping colMap;
 
         /// <summary>
-        /// Wraps every field of each line in double quotes by turning each comma into "," and
-        /// quoting both ends. A comma already inside a quoted value is split too, so "Smith, J"
-        /// becomes ""Smith"," J"".
+        /// Wraps every field of each line in double quotes by turning each comma between fields
+        /// into "," and quoting both ends. A comma inside a quoted value stays in its field, so "Smith, J"
+        /// becomes "Smith, J".
         /// </summary>
         public string PreProcess(string fileName, string tempFileName)
         {
@@ -34,7 +36,7 @@ namespace MISSyncCore.PostProcess
 
             while ((lineIn = sr.ReadLine()) != null)
             {
-                lineIn = lineIn.Replace(",", "\",\"");
+                lineIn = string.Join("\",\"", Regex.Split(lineIn, ",(?=(?:[^\"]*\"[^\"]*\")*(?![^\"]*\"))").Select(x => x.Replace("\"", "")));
                 sw.WriteLine("\"" + lineIn + "\"");
             }
 
@@ -262,8 +264,8 @@ namespace MISSyncCore.PostProcess
                 return true;
             }
 
-            // Only a required field can throw here; an optional null value goes on to
-            // record.Length below.
+            // Only a required field can throw here; an optional field with no value needs no
+            // further checks.
             if (checks.required)
             {
                 if (record == null || record == "")
@@ -272,6 +274,8 @@ namespace MISSyncCore.PostProcess
                     throw new Exception("Row failed validation");
                 }
             }
+            if (record == null)
+                return true;
 
             // A maxFieldSize of 0 or less means no limit.
             if (checks.maxFieldSize > 0 && record.Length > checks.maxFieldSize)

@@ -121,9 +121,9 @@ namespace MISSyncCore.Pupil {
 						Import.ppRecord ppr = (Import.ppRecord)importedRows[j];
 						if (ppr.ppAdmissionNumber == pr.PupilID) {
 							ppr.ppParentDetails.Add(pr);
-							// An e-mail already contained in the list is not added again, and
-							// addresses are joined with ", ", e.g. "a@x, b@y".
-							if(ppr.ppParentEmails.IndexOf(pr.Email) < 0) {
+							// An e-mail already in the list is not added again, and addresses
+							// are joined with ", ", e.g. "a@x, b@y".
+							if(Array.IndexOf(ppr.ppParentEmails.Split(new string[] { ", " }, StringSplitOptions.None), pr.Email) < 0) {
 								ppr.ppParentEmails = ppr.ppParentEmails + (ppr.ppParentEmails == null || ppr.ppParentEmails == "" ?"":", ") + pr.Email;
 							}
 							importedRows[j] = ppr;
