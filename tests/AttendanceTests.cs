@@ -117,9 +117,9 @@ namespace MISSync.Tests
 
             ArrayList edited = Utils.DeepCopyDinerAttendance(loaded);
             SetMeal(edited, 0, 0, 2);   // another meal: the old one is taken back, the new one sent
-            SetMeal(edited, 0, 1, 0);   // no meal: nothing is sent for that day
+            SetMeal(edited, 0, 1, 0);   // no meal: the old one is taken back
             SetMeal(edited, 0, 2, 0);   // unchanged
-            Assert.Equal(2, new MISSyncCore.Attendance.ExportToWeb(loaded, edited).NumberOfRecordsToUpload);
+            Assert.Equal(3, new MISSyncCore.Attendance.ExportToWeb(loaded, edited).NumberOfRecordsToUpload);
         }
 
         [Fact]
@@ -221,6 +221,62 @@ namespace MISSync.Tests
             StaffAttendanceMapping staff = ConfigAttendance.GetStaffMealTypeMapping();
             Assert.Equal(8, staff.staffFreeMealID);
             Assert.Equal("Staff meal", staff.staffMealName);
+        }
+
+        /// <summary>
+        /// A click on the attendance grid's header (row -1) or on a cell, as the mouse gives it.
+        /// </summary>
+        private static void ClickGrid(MISSync.UIBits.AttendanceControl control, int row, int column)
+        {
+            DataGrid grid = Ui.Get<DataGrid>(control, "attendanceGrid");
+            System.Drawing.Rectangle cell = grid.GetCellBounds(Math.Max(row, 0), column);
+            int y = row < 0 ? cell.Top - 4 : cell.Top + cell.Height / 2;
+            Ui.Call(control, "attendanceGrid_MouseUp", grid, new MouseEventArgs(MouseButtons.Left, 1, cell.Left + cell.Width / 2, y, 0));
+        }
+
+        private static int Meal(MISSync.UIBits.AttendanceControl control, string dinerId, int day)
+        {
+            foreach (DinerAttendance d in Ui.Get<ArrayList>(control, "mergedData"))
+                if (d.DinerID == dinerId)
+                    return ((AttendanceRecord)d.MealEvents[day]).MealType;
+            return -1;
+        }
+
+        [Fact]
+        public void GridEditsSurviveASortAndAFailedUploadSaysSo()
+        {
+            MISSyncCore.Staff.Import staff = new MISSyncCore.Staff.Import();
+            staff.AddStaff("S1", "", "Jones", "Anne", "", "Staff", "Kitchen");
+            staff.AddStaff("S2", "", "Brown", "Bea", "", "Staff", "Office");
+            new MISSyncCore.Staff.ExportToWeb(false, staff.StaffList).ExportTo();
+            ConfigAttendance.SaveStaffMealTypeMappings(7, "Staff meal", 8, "Staff free meal");
+            using (StaffAttendance form = new StaffAttendance())
+            {
+                form.Show();
+                MISSync.UIBits.AttendanceControl control = Ui.Get<MISSync.UIBits.AttendanceControl>(form, "attendanceControl");
+                Ui.Click(control, "getPpButton_Click");
+                string first = ((DinerAttendance)Ui.Get<ArrayList>(control, "mergedData")[0]).DinerID;
+                ClickGrid(control, 0, 3);
+                Assert.Equal(7, Meal(control, first, 0));
+                ClickGrid(control, -1, 0);
+                Assert.Equal(7, Meal(control, first, 0));
+
+                // One meal uploaded, then a sort redraws within the bar's range.
+                Ui.Click(control, "uploadButton_Click");
+                Assert.True(Ui.Get<Label>(control, "feedbackLabel").Visible);
+                ClickGrid(control, -1, 1);
+
+                // SIMS stays off for staff after the screen is reset.
+                Ui.Call(control, "ResetForm");
+                Assert.False(Ui.Get<Button>(control, "getSimsButtom").Enabled);
+
+                Ui.Click(control, "getPpButton_Click");
+                ClickGrid(control, 0, 3);
+                Constants.wsurl = "http://127.0.0.1:1/MISWS/";
+                Ui.Click(control, "uploadButton_Click");
+                Assert.False(Ui.Get<Label>(control, "feedbackLabel").Visible);
+                Assert.Equal("Upload was aborted due to an error.", Ui.Get<ListBox>(control, "importResultsListBox").Items.Cast<object>().Last());
+            }
         }
 
         [Fact]

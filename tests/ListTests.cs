@@ -52,24 +52,9 @@ namespace MISSync.Tests
         /// </summary>
         private static ArrayList UploadFromTheForm(Form form, string webRadioButton)
         {
-            ArrayList shown = new ArrayList();
             form.Show();
             Ui.Get<RadioButton>(form, webRadioButton).Checked = true;
-            using (Timer timer = new Timer())
-            {
-                timer.Interval = 200;
-                timer.Tick += delegate
-                {
-                    foreach (Form open in Application.OpenForms)
-                        if (open != form && open.Modal)
-                        {
-                            shown.Add(open.Text);
-                            open.DialogResult = DialogResult.No;
-                        }
-                };
-                timer.Start();
-                Ui.Click(form, "exportButton_Click");
-            }
+            ArrayList shown = Ui.ClickAnswering(form, "exportButton_Click", DialogResult.No);
             form.Dispose();
             return shown;
         }
@@ -98,6 +83,68 @@ namespace MISSync.Tests
             // Uploading an emptied list asks first.
             new StaffImport().Save();
             Assert.Equal(new[] { "Empty List" }, UploadFromTheForm(new StaffManager(), "staffExportWebRadioButton").ToArray());
+        }
+
+        /// <summary>
+        /// Marks the saved list's file, so a later save that rewrites it shows.
+        /// </summary>
+        private static void MarkSavedFile(string file)
+        {
+            File.AppendAllText(file, "<!-- as saved -->");
+        }
+
+        /// <summary>
+        /// Clicks Import with a file chosen, answering every window shown, and gives their titles.
+        /// </summary>
+        private static ArrayList ImportFileFromTheForm(Form form, string fileRadioButton, string file)
+        {
+            form.Show();
+            Ui.Get<RadioButton>(form, fileRadioButton).Checked = true;
+            Ui.Get<TextBox>(form, "fileNameTextBox").Text = file;
+            return Ui.ClickAnswering(form, "importButton_Click", DialogResult.OK);
+        }
+
+        [Fact]
+        public void AnImportThatReadsNothingKeepsTheSavedList()
+        {
+            // A workbook of two worksheets, named in capitals, where none is chosen.
+            string noSheetChosen = Path.Combine(folder, "STAFF.XLS");
+            File.Copy(DataFile("staff.xls"), noSheetChosen);
+            StaffImport staff = new StaffImport();
+            staff.AddStaff("S1", "", "Jones", "Anne", "", "Staff", "Kitchen");
+            staff.Save();
+            MarkSavedFile(Constants.StaffFileLocation);
+            using (StaffManager form = new StaffManager())
+                Assert.Equal(new[] { "Select Worksheet", "Import" }, ImportFileFromTheForm(form, "staffImportFileRadioButton", noSheetChosen).ToArray());
+            Assert.EndsWith("<!-- as saved -->", File.ReadAllText(Constants.StaffFileLocation));
+
+            MISSyncCore.Others.Import others = new MISSyncCore.Others.Import();
+            others.AddOther("O1", "King", "Kim", "Others", "Nursery");
+            others.Save();
+            MarkSavedFile(Constants.OthersFileLocation);
+            using (OthersManager form = new OthersManager())
+            {
+                ImportFileFromTheForm(form, "importFileRadioButton", noSheetChosen);
+                // Only Excel files are read; another file says that nothing was imported.
+                Ui.Get<TextBox>(form, "fileNameTextBox").Text = Path.Combine(folder, "others.xml");
+                Assert.Equal(new[] { "Import" }, Ui.ClickAnswering(form, "importButton_Click", DialogResult.OK).ToArray());
+            }
+            Assert.EndsWith("<!-- as saved -->", File.ReadAllText(Constants.OthersFileLocation));
+
+            MISSyncCore.Visitors.Import visitors = new MISSyncCore.Visitors.Import();
+            visitors.AddVisitor("V1", "Green", "Gina", "Visitors", "Governors");
+            visitors.AddVisitor("V2", "Hill", "Hal", "Visitors", "Contractors");
+            visitors.Save();
+            MarkSavedFile(Constants.VisitorsFileLocation);
+            using (VisitorsManager form = new VisitorsManager())
+            {
+                ImportFileFromTheForm(form, "importFileRadioButton", Path.Combine(folder, "visitors.xml"));
+                Assert.EndsWith("<!-- as saved -->", File.ReadAllText(Constants.VisitorsFileLocation));
+
+                // Delete takes the row out and adds no blank one.
+                Ui.Click(form, "deleteButton_Click");
+                Assert.Equal("V2:Hal Hill (Visitors/Contractors)", Names(Ui.Get<MISSyncCore.Visitors.Import>(form, "myVisitors").VisitorList));
+            }
         }
 
         [Fact]

@@ -38,6 +38,26 @@ namespace MISSync.Tests
         }
 
         [Fact]
+        public void LiveLoginWithNoMisChosenAsksForOneAndStoresNothing()
+        {
+            // A saved MIS that the list no longer offers leaves nothing selected.
+            Etc.PreselectedMIS = "WONDE";
+            using (Login login = new Login())
+            {
+                login.Show();
+                Assert.Null(Ui.Get<ComboBox>(login, "misSystemSelection").SelectedItem);
+                Ui.Get<RadioButton>(login, "liveRadioButton").Checked = true;
+                Ui.Get<TextBox>(login, "userNameTextBox").Text = StandInServer.UserName;
+                Ui.Get<TextBox>(login, "passwordTextBox").Text = StandInServer.Password;
+                Ui.Get<TextBox>(login, "orgIdTextBox").Text = StandInServer.OrgId;
+                Ui.Get<CheckBox>(login, "saveUserNameCheckBox").Checked = true;
+                Assert.Equal(new[] { "Login" }, Ui.ClickAnswering(login, "continueButton_Click", DialogResult.OK).ToArray());
+                Assert.True(login.Visible);
+            }
+            Assert.Equal("", Security.GetUserName());
+        }
+
+        [Fact]
         public void NoServerMeansNoConnection()
         {
             Constants.wsurl = "http://127.0.0.1:1/MISWS/";

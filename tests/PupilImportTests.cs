@@ -127,6 +127,46 @@ namespace MISSync.Tests
         }
 
         [Fact]
+        public void ImportAndUploadOnTheWorkerThreadReachTheFormOnItsOwnThread()
+        {
+            server.LogIn();
+            Security.MisSelection = MisSystems.Other;
+            Mappings.SaveNewMapping(TestData.SchoolMapping());
+            string workbook = Path.Combine(folder, "pupils.xls");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "staff.xls"), workbook);
+            // The program's SafeModeImport setting, here above this system's version, puts imports
+            // and uploads on a worker thread.
+            System.Collections.Specialized.NameValueCollection settings = System.Configuration.ConfigurationManager.AppSettings;
+            typeof(System.Collections.Specialized.NameObjectCollectionBase).GetField("_readOnly", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(settings, false);
+            settings.Set("SafeModeImport", "99.0");
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                using (MisImport form = new MisImport())
+                {
+                    form.IsPupilImport = true;
+                    form.Show();
+                    Func<bool> importing = () => Ui.Get<bool>(form, "importing");
+                    Ui.Get<ComboBox>(form, "mappingSelection").Text = "School CSV";
+                    Ui.Get<TextBox>(form, "inputFileText").Text = workbook;
+                    Assert.Equal(new[] { "Select Worksheet" }, Ui.ClickAnswering(form, "importButton_Click", DialogResult.Cancel, importing).ToArray());
+                    Assert.Contains("Invalid work sheet name", Ui.Get<RichTextBox>(form, "cmessagesRichTextBox").Text);
+
+                    Ui.Get<TextBox>(form, "inputFileText").Text = TestData.WriteFile(folder, "pupils.csv", Csv);
+                    Ui.ClickAnswering(form, "importButton_Click", DialogResult.Cancel, importing);
+                    Assert.Equal(3, ((SortableBindingList<Import.ppRecord>)Ui.Get<DataGridView>(form, "resultsDataGrid").DataSource).Count);
+                    Ui.ClickAnswering(form, "uploadButton_Click", DialogResult.Cancel, () => Ui.Get<bool>(form, "uploading"));
+                    Assert.Contains("Succe", Ui.Get<RichTextBox>(form, "cmessagesRichTextBox").Text);
+                }
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = false;
+                settings.Remove("SafeModeImport");
+            }
+        }
+
+        [Fact]
         public void PreAdmissionsGoAsPreregRecords()
         {
             server.LogIn();

@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Reflection;
+using System.Windows.Forms;
 
 namespace MISSync.Tests
 {
@@ -30,6 +32,57 @@ namespace MISSync.Tests
         public static void Click(object form, string handler)
         {
             Call(form, handler, null, System.EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Clicks as Click does, answering every modal window it opens with the given result, and
+        /// gives the titles of those windows in the order they opened.
+        /// </summary>
+        public static ArrayList ClickAnswering(object form, string handler, DialogResult answer)
+        {
+            return ClickAnswering(form, handler, answer, () => false);
+        }
+
+        /// <summary>
+        /// Clicks as ClickAnswering does, then goes on answering while the form is busy, for work
+        /// that the click hands to another thread, and a little after, while that thread shows
+        /// its last results on the form.
+        /// </summary>
+        public static ArrayList ClickAnswering(object form, string handler, DialogResult answer, System.Func<bool> busy)
+        {
+            ArrayList shown = new ArrayList();
+            ArrayList answered = new ArrayList();
+            using (Timer timer = new Timer())
+            {
+                timer.Interval = 200;
+                timer.Tick += delegate
+                {
+                    foreach (Form open in new ArrayList(Application.OpenForms))
+                        if (open != form && open.Modal)
+                        {
+                            if (!answered.Contains(open))
+                            {
+                                answered.Add(open);
+                                shown.Add(open.Text);
+                            }
+                            open.DialogResult = answer;
+                        }
+                };
+                timer.Start();
+                Click(form, handler);
+                System.DateTime until = System.DateTime.Now.AddSeconds(60);
+                while (busy() && System.DateTime.Now < until)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                for (System.DateTime settled = System.DateTime.Now.AddMilliseconds(500); until > System.DateTime.Now && settled > System.DateTime.Now; )
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+            }
+            return shown;
         }
     }
 }

@@ -87,6 +87,22 @@ namespace MISSync.Tests
         }
 
         [Fact]
+        public void AnAccountWithRollImportRightsAloneUploadsTheFile()
+        {
+            string accounts = Path.Combine(server.DataFolder, "accounts.xml");
+            File.WriteAllText(accounts, File.ReadAllText(accounts).Replace("</accounts>",
+                "<account username=\"roll\" password=\"only\" orgid=\"1002\" moduleallowance=\"2\" misallowance=\"1\" guilessusername=\"roll\" guilesspassword=\"only\" /></accounts>"));
+            string folder = TestData.NewDataFolder();
+            string data = Setup(folder);
+            Security.SaveOrgId("1002");
+            Security.SaveGUILessUserNameAndPassword("roll", "only");
+            Security.AllowGuilessOperation = true;
+
+            RunProgram("\"/config=" + folder + "\" /nonesimsupload \"/mapping=School CSV\" \"/datafile=" + data + "\"");
+            Assert.Contains("Smith", File.ReadAllText(Path.Combine(server.DataFolder, "orgs", "1002", "PUPIL.xml")));
+        }
+
+        [Fact]
         public void SimsRunRefreshesTheReportThenStopsAtThePlatformCheck()
         {
             string folder = TestData.NewDataFolder();

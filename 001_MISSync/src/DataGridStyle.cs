@@ -83,8 +83,9 @@ namespace MISSync
 
 			FontStyle style = FontStyle.Regular;
 			if (difference) style = FontStyle.Bold;
-			Font f = new Font(FontFamily.GenericSansSerif, 8.25f, style);
-			g.DrawString(contents.ToString(), f, BackBrush, Bounds.X, Bounds.Y);
+			using (Font f = new Font(FontFamily.GenericSansSerif, 8.25f, style))
+				g.DrawString(contents.ToString(), f, BackBrush, Bounds.X, Bounds.Y);
+			BackBrush.Dispose();
 		}
 	}
 }

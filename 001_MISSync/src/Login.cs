@@ -397,6 +397,13 @@ namespace MISSync
 			else if (liveRadioButton.Checked)
 			{
 				int error = 0;
+
+				// Nothing is selected when the saved MIS is not in the list.
+				if (misSystemSelection.SelectedItem == null)
+				{
+					MessageBox.Show((Form)this, "Please select your MIS system.", "Login", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					return;
+				}
 			
 				// try to do a connection
 				try

@@ -449,8 +449,11 @@ namespace MISSync
                     foreach (string name in root.GetSubKeyNames())
                     {
                         RegistryKey key = Registry.LocalMachine.OpenSubKey(regKey + "\\" + name);
+                        if (key != null)
+                            key.Close();
                         LogFile.AddLog(name, LogFile.LogLevel.Info);
                     }
+                    root.Close();
                 } else
                     LogFile.AddLog("???", LogFile.LogLevel.Info);
 
@@ -522,7 +525,7 @@ namespace MISSync
                 if (NonSimsRun && mappingName != "" && importFileName != "")
                 {
                     // file import and upload
-                    if ((Security.ModuleAllowance & ModuleIds.AttendanceImport) == 0)
+                    if ((Security.ModuleAllowance & ModuleIds.RollImport) == 0)
                         return;
                     Mapping mapping;
 

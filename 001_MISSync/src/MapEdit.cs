@@ -1560,8 +1560,8 @@ namespace MISSync
         private void saveButton_Click(object sender, EventArgs e)
         {
             // The mapping with this name is deleted before the save is tried. If SaveNewMapping
-            // then throws, the exception is only logged, the old mapping is already gone, and the
-            // screen stays open on the mapping edit panel.
+            // then throws, the old mapping is already gone, so the user is told and the screen
+            // stays open on the mapping edit panel to save again.
             Mappings.DeleteMapping(mapping.mappingName);
             try
             {
@@ -1573,6 +1573,7 @@ namespace MISSync
             catch (Exception ex)
             {
                 LogFile.AddLog(ex);
+                MessageBox.Show(this, "The mapping could not be saved: " + ex.Message, "Save", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
         }

@@ -628,7 +628,7 @@ namespace MISSync
 
 			try
 			{
-				Cursor = Cursors.WaitCursor;
+				SetCursor(Cursors.WaitCursor);
 				if (Security.MisSelection == MisSystems.Other)
 				{
 					caption = "Importing";
@@ -649,10 +649,10 @@ namespace MISSync
 							break;
 						case ImportFileType.excel:
 							// Excel input needs a worksheet choice from a modal dialog owned by
-							// this form. An empty sheet name aborts the import with an
-							// ApplicationException.
+							// this form, shown on the form's thread. An empty sheet name aborts
+							// the import with an ApplicationException.
 							SelectWorkSheet findSheetName = new SelectWorkSheet(inputFileText.Text);
-							findSheetName.ShowDialog((IWin32Window)this);
+							this.Invoke((MethodInvoker)delegate { findSheetName.ShowDialog((IWin32Window)this); });
 							if (findSheetName.SheetName != "")
 							{
 								import = new ImportODBCXLS(mapping2, inputFileText.Text, findSheetName.SheetName, isPupilImport);
@@ -672,7 +672,7 @@ namespace MISSync
 					}
 					// Other results stay editable in the grid, while SIMS results are set
 					// read-only below.
-					resultsDataGrid.ReadOnly = false;
+					UpdateGridReadOnly(false);
 				}
 				else if (Security.MisSelection == MisSystems.SIMS)
 				{
@@ -692,7 +692,7 @@ namespace MISSync
 
 					step += 45;
 					UpdateProgressBar(step, caption);
-					resultsDataGrid.ReadOnly = true;
+					UpdateGridReadOnly(true);
 					#endregion SIMS
 				}
 
@@ -732,6 +732,10 @@ namespace MISSync
 						{
 							tryAgain = false;
 							LogFile.AddLog(ex.Message, LogFile.LogLevel.Error);
+							// The import failed, so none of its rows are shown or offered for save
+							// or upload.
+							import = null;
+							throw;
 						}
 					}
 					catch
@@ -824,7 +828,7 @@ namespace MISSync
 				// The finally block always clears importing. Save and Upload are enabled only when
 				// the import produced rows, and Upload not when the login is local.
 				importing = false;
-				this.Cursor = Cursors.Default;
+				SetCursor(Cursors.Default);
 				UpdateRTFBox(feedback.RTFText); 
 				ShowProgressPanel(false);
 				bool imported = import != null && import.ImportedRows.Count > 0;
@@ -845,7 +849,7 @@ namespace MISSync
 
 			try
 			{
-				Cursor = Cursors.WaitCursor;
+				SetCursor(Cursors.WaitCursor);
 				LogFile.AddLog("Upload log", LogFile.LogLevel.Info);
 
 				UpdateProgressRange(0, 100);
@@ -895,7 +899,7 @@ namespace MISSync
 			finally
 			{
 				ShowProgressPanel(false);
-				Cursor = Cursors.Default;
+				SetCursor(Cursors.Default);
 				uploading = false;
 			}
 		}
@@ -941,6 +945,7 @@ namespace MISSync
 			catch(Exception err)
 			{
 				LogFile.AddLog(err);
+				System.Windows.Forms.MessageBox.Show("The file could not be saved." + Environment.NewLine + err.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			}
 			finally
 			{
@@ -1032,6 +1037,30 @@ namespace MISSync
 		private delegate void ProgressBarUpdater( int newValue, string newCaption);
 		private delegate void ProgressRangeUpdater(int progressBarMin, int progressBarMax);
 		private delegate void MessageLabelUpdater(string message);
+		private delegate void CursorSetter(Cursor cursor);
+		private delegate void GridReadOnlyUpdater(bool readOnly);
+
+		private void SetCursor(Cursor cursor)
+		{
+			if (this.InvokeRequired)
+			{
+				CursorSetter cs = new CursorSetter(SetCursor);
+				this.Invoke(cs, new object[]{cursor});
+			}
+			else
+				this.Cursor = cursor;
+		}
+
+		private void UpdateGridReadOnly(bool readOnly)
+		{
+			if (resultsDataGrid.InvokeRequired)
+			{
+				GridReadOnlyUpdater gr = new GridReadOnlyUpdater(UpdateGridReadOnly);
+				this.Invoke(gr, new object[]{readOnly});
+			}
+			else
+				resultsDataGrid.ReadOnly = readOnly;
+		}
 
 		private void ChangeTabs(int tabIndex)
 		{
@@ -1106,7 +1135,8 @@ namespace MISSync
 		}
 		private void UpdateMessagesLabel(string messagesLabelTmp)
 		{
-			if (messagesLabel.InvokeRequired)
+			// The form is asked, since the hidden label may have no handle to tell by yet.
+			if (this.InvokeRequired)
 			{
 				MessageLabelUpdater ml = new MessageLabelUpdater(UpdateMessagesLabel);
 				this.Invoke(ml, new object[]{messagesLabelTmp});

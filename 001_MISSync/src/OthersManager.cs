@@ -360,7 +360,7 @@ namespace MISSync
 			string		xlsxOption	= (MISSyncCore.ODBCHelper.MachineHasAce() ? ";*.xlsx" : string.Empty);
 
 			openFileDialog.DefaultExt = ".xls";
-			openFileDialog.Filter = string.Format("Excel template|*.xls{0}|XML file|*.xml", xlsxOption);
+			openFileDialog.Filter = string.Format("Excel template|*.xls{0}", xlsxOption);
 
 			if (openFileDialog.ShowDialog() != DialogResult.Cancel)
 			{
@@ -370,8 +370,7 @@ namespace MISSync
 
 		/// <summary>
 		/// Replaces the stored others from the chosen source, saves the result and reloads the
-		/// grid. When a file import is skipped, myOthers keeps its previous list, so the count
-		/// check reports that older list.
+		/// grid. Only Excel files are read; a skipped import reports that nothing was imported.
 		/// </summary>
 		private void importButton_Click(object sender, System.EventArgs e)
 		{
@@ -382,31 +381,32 @@ namespace MISSync
 					return;
 				}
 				// The match must be after position 0, so a name that starts with ".xls" is treated
-				// as not being a spreadsheet. A name that fails this test returns without
-				// importing anything.
+				// as not being a spreadsheet. A name that fails this test imports nothing.
 				if (this.fileNameTextBox.Text.IndexOf(".xls", StringComparison.InvariantCultureIgnoreCase) > 0)
 				{
 					SelectWorkSheet sws = new SelectWorkSheet(fileNameTextBox.Text);
 					sws.ShowDialog(this);
+					myOthers = new Import();
 
 					// SheetName stays empty when the workbook has no sheets, so nothing is
-					// imported and the old list is kept.
+					// imported.
 					if (sws.SheetName != "")
 					{
 						ImportFromFile ims = new ImportFromFile(this.fileNameTextBox.Text, sws.SheetName);
 						ims.ImportData();
 						myOthers = ims;
 					}
+					sws.Dispose();
 				}
 				else
 				{
+					MessageBox.Show("Nothing to import", "Import", MessageBoxButtons.OK, MessageBoxIcon.Error);
 					return;
 				}
 			}
 			if (this.wsImportRadioButton.Checked)
 			{
-				// Any failure in the web import is swallowed, and the count check below then
-				// reports whichever list myOthers already held.
+				// A failure in the web import is shown, and myOthers keeps its list.
 				try
 				{
 					this.Cursor = Cursors.WaitCursor;
@@ -414,8 +414,11 @@ namespace MISSync
 					imw.ImportData();
 					myOthers = imw;
 				}
-				catch
+				catch (Exception ex)
 				{
+					MISSyncCore.LogFile.AddLog(ex);
+					MessageBox.Show("The import failed: " + ex.Message, "Import", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					return;
 				}
 				finally
 				{
@@ -507,9 +510,11 @@ namespace MISSync
 					}
 					myOthers = ims;
 				}
-				catch
+				catch (Exception ex)
 				{
 					// Any failure skips the grid refresh and the tab switch below.
+					MISSyncCore.LogFile.AddLog(ex);
+					MessageBox.Show("The upload failed: " + ex.Message, "Export", MessageBoxButtons.OK, MessageBoxIcon.Error);
 					return;
 				}
 				finally
@@ -592,8 +597,7 @@ namespace MISSync
 		}
 
 		/// <summary>
-		/// Removes the current row and appends a blank record, so the row count stays the same
-		/// after a delete.
+		/// Removes the current row.
 		/// </summary>
 		private void deleteButton_Click(object sender, System.EventArgs e)
 		{
@@ -606,8 +610,9 @@ namespace MISSync
 					addButton_Click(sender, e);
 				}
 				int i = this.editDataGrid.CurrentRowIndex;
+				// Unbound while the list shrinks, as in addButton_Click.
+				this.editDataGrid.DataSource = null;
 				myOthers.OtherList.RemoveAt(i);
-				myOthers.OtherList.Add(new Import.OtherRecord());
 				this.editDataGrid.SetDataBinding(myOthers.OtherList, "");
 				this.editDataGrid.Update();
 				this.editDataGrid.Refresh();
@@ -709,8 +714,8 @@ namespace MISSync
 						r1 = (Import.OtherRecord) myOthers.OtherList[ctr];
 					}
 				}
-				// The grid is not rebound after the sort.
 				this.SortAsc = !this.SortAsc;
+				this.editDataGrid.Refresh();
 			}
 		}
 	}

@@ -352,17 +352,20 @@ namespace MISSync
 				{
 					if (fileNameTextBox.Text == "")
 						return;
+					// Nothing is imported unless a file is read below.
+					myStaff = new MISSyncCore.Staff.Import();
 
-					// The ".xml" test runs first, and any match after the first character counts.
-					// ".xlsx" contains ".xls", so those files also go to the worksheet picker.
-					if (fileNameTextBox.Text.IndexOf(".xml") > 0)
+					// The ".xml" test runs first, and any match after the first character counts,
+					// in any case. ".xlsx" contains ".xls", so those files also go to the worksheet
+					// picker.
+					if (fileNameTextBox.Text.IndexOf(".xml", StringComparison.InvariantCultureIgnoreCase) > 0)
 					{
 						this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
 						MISSyncCore.Staff.ImportOldExtractor staffImport = new MISSyncCore.Staff.ImportOldExtractor(fileNameTextBox.Text);
 						staffImport.ImportData();
 						myStaff = staffImport;
 					}
-					else if (fileNameTextBox.Text.IndexOf(".xls") > 0)
+					else if (fileNameTextBox.Text.IndexOf(".xls", StringComparison.InvariantCultureIgnoreCase) > 0)
 					{
 						SelectWorkSheet sheetNameSelect = new SelectWorkSheet(fileNameTextBox.Text);
 						sheetNameSelect.ShowDialog(this);
@@ -374,6 +377,7 @@ namespace MISSync
 							staffImport.ImportData();
 							myStaff = staffImport;
 						}
+						sheetNameSelect.Dispose();
 					}
 				}
 
@@ -386,8 +390,11 @@ namespace MISSync
 						staffImport.ImportData();
 						myStaff = staffImport;
 					}
-					catch
+					catch (Exception ex)
 					{
+						MISSyncCore.LogFile.AddLog(ex);
+						MessageBox.Show("The import failed: " + ex.Message, "Import", MessageBoxButtons.OK, MessageBoxIcon.Error);
+						return;
 					}
 					finally
 					{
@@ -396,8 +403,6 @@ namespace MISSync
 
 				}
 
-				// This count can come from an earlier list if no import replaced myStaff. A failed
-				// web import is swallowed above and leads here too.
 				if (myStaff.StaffList.Count > 0) 
 				{
 					myStaff.Save();
@@ -415,8 +420,10 @@ namespace MISSync
 					ShowStaffManager();
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				MISSyncCore.LogFile.AddLog(ex);
+				MessageBox.Show("The import failed: " + ex.Message, "Import", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 			finally
 			{
@@ -492,8 +499,8 @@ namespace MISSync
 				catch (Exception ex)
 				{
 					MISSyncCore.LogFile.AddLog(ex);
-					// A failed upload is only logged. Returning here leaves the grid and the
-					// selected tab unchanged.
+					// Returning here leaves the grid and the selected tab unchanged.
+					MessageBox.Show("The upload failed: " + ex.Message, "Export", MessageBoxButtons.OK, MessageBoxIcon.Error);
 					return;
 				}
 				finally
@@ -590,10 +597,9 @@ namespace MISSync
 				}
 
 				int row = staffDataGrid.CurrentRowIndex;
+				// Unbound while the list shrinks, as in addButton_Click.
+				staffDataGrid.DataSource = null;
 				myStaff.StaffList.RemoveAt(row);
-				// A blank record replaces each deleted one, so the row count stays the same after
-				// a delete.
-				myStaff.StaffList.Add(new MISSyncCore.Staff.Import.StaffRecord());
 				staffDataGrid.SetDataBinding(myStaff.StaffList, "");
 				staffDataGrid.Update();
 				staffDataGrid.Refresh();
@@ -691,6 +697,7 @@ namespace MISSync
 				}
 
 				SortAsc = !SortAsc;
+				staffDataGrid.Refresh();
 			}
 		}
 	}

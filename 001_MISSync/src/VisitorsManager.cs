@@ -349,7 +349,7 @@ namespace MISSync
       string viaAccess = MISSyncCore.ODBCHelper.MachineHasAce() ? ";*.xlsx" : string.Empty;
 
       openFileDialog.DefaultExt = ".xls";
-      openFileDialog.Filter = string.Format("Excel template|*.xls{0}|XML file|*.xml", viaAccess);
+      openFileDialog.Filter = string.Format("Excel template|*.xls{0}", viaAccess);
 
       if(openFileDialog.ShowDialog() != System.Windows.Forms.DialogResult.Cancel)
       {
@@ -369,21 +369,23 @@ namespace MISSync
         {
           return;
         }
+        // Nothing is imported unless a worksheet is read below.
+        myVisitors = new MISSyncCore.Visitors.Import();
 
         // This also matches ".xlsx" paths, because the check looks for ".xls" anywhere after the
         // first character.
-        if(fileNameTextBox.Text.IndexOf(".xls") > 0)
+        if(fileNameTextBox.Text.IndexOf(".xls", StringComparison.InvariantCultureIgnoreCase) > 0)
         {
           SelectWorkSheet selectWS = new SelectWorkSheet(fileNameTextBox.Text);
           selectWS.ShowDialog(this);
-          // An empty SheetName means no sheet was chosen, so the previously loaded visitors stay
-          // in place.
+          // An empty SheetName means no sheet was chosen, so nothing is imported.
           if(selectWS.SheetName != "")
           {
             MISSyncCore.Visitors.ImportFromFile xls = new MISSyncCore.Visitors.ImportFromFile(fileNameTextBox.Text,selectWS.SheetName);
             xls.ImportData();
             myVisitors = xls;
           }
+          selectWS.Dispose();
         }
       }
 
@@ -391,15 +393,17 @@ namespace MISSync
       {
         try
         {
-          // Any failure from the web import is swallowed. myVisitors then keeps its previous
-          // contents.
+          // A failure from the web import is shown, and myVisitors keeps its previous contents.
           this.Cursor = Cursors.WaitCursor;
           MISSyncCore.Visitors.ImportFromWeb importFromWeb = new MISSyncCore.Visitors.ImportFromWeb(); 
           importFromWeb.ImportData();
           myVisitors = importFromWeb;
         }
-        catch 
+        catch (Exception ex)
         {
+          MISSyncCore.LogFile.AddLog(ex);
+          MessageBox.Show("The import failed: " + ex.Message,"Import",MessageBoxButtons.OK,MessageBoxIcon.Stop);
+          return;
         }
         finally
         {
@@ -510,9 +514,11 @@ namespace MISSync
           }
           myVisitors = exportVis;
         }
-        catch 
+        catch (Exception ex)
         {
           // On an exception the reload below is skipped. The cursor is still reset by finally.
+          MISSyncCore.LogFile.AddLog(ex);
+          MessageBox.Show("The upload failed: " + ex.Message,"Export",MessageBoxButtons.OK,MessageBoxIcon.Stop);
           return;
         }
         finally
@@ -622,9 +628,9 @@ namespace MISSync
         }
 
         int cRow = editDataGrid.CurrentRowIndex;
+        // Unbound while the list shrinks, as in addButton_Click.
+        editDataGrid.DataSource = null;
         myVisitors.VisitorList.RemoveAt(cRow);
-        // Every delete appends a blank record, so the row count stays the same after a removal.
-        myVisitors.VisitorList.Add(new MISSyncCore.Visitors.Import.VisitorRecord());
         editDataGrid.SetDataBinding(myVisitors.VisitorList,"");
         editDataGrid.Update();
         editDataGrid.Refresh();
@@ -750,6 +756,7 @@ namespace MISSync
         
         // Toggle the sorting
         SortAsc = !SortAsc;
+        editDataGrid.Refresh();
       }
     }
 

@@ -17,7 +17,7 @@ namespace MISSync.UIBits
 		private bool Changes = false;
 
 		// The next buttons get displayed depending on who is using the system
-		private bool simsEnabled;						// Allows SIMS buttons to be enabled after testing if SIMS is available on the current client
+		private bool simsEnabled = true;				// Allows SIMS buttons to be enabled after testing if SIMS is available on the current client
 		private System.Windows.Forms.Button uploadButton;
 		private System.Windows.Forms.Button getPpButton;
 		private System.Windows.Forms.Button getSimsButtom;
@@ -309,8 +309,6 @@ namespace MISSync.UIBits
 			feedbackLabel.Height = uploadProgressBar.Height;
 			feedbackLabel.Anchor = uploadProgressBar.Anchor;
 
-			simsEnabled = true;
-
 			int dayNum = 0;
 			DateTime today = DateTime.Now;
 			switch (today.DayOfWeek) 
@@ -414,6 +412,8 @@ namespace MISSync.UIBits
 			catch (Exception ex)
 			{
 				MISSyncCore.LogFile.AddLog(ex);
+				importTabControl.SelectedIndex = 1;
+				importResultsListBox.Items.Add(ex.Message);
 			}
 			finally
 			{
@@ -443,6 +443,8 @@ namespace MISSync.UIBits
 			catch (Exception ex)
 			{
 				MISSyncCore.LogFile.AddLog(ex);
+				importTabControl.SelectedIndex = 1;
+				importResultsListBox.Items.Add(ex.Message);
 			}
 			finally
 			{
@@ -477,8 +479,9 @@ namespace MISSync.UIBits
 					MISSyncCore.LogFile.AddLog(ex);
 					importResultsListBox.Items.Add("Upload was aborted due to an error.");
 
+					// The label says the upload completed, so it is hidden.
 					uploadProgressBar.Visible = false;
-					feedbackLabel.Visible = true;
+					feedbackLabel.Visible = false;
 					return;
 				}
 
@@ -505,11 +508,12 @@ namespace MISSync.UIBits
 		private void attendanceGrid_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			System.Windows.Forms.DataGrid.HitTestInfo HitTest = attendanceGrid.HitTest(e.X,e.Y);	
-			// A row of -1 is a click on the column header. It re-sorts by that column, then flips
-			// the direction for the next click.
-			if (HitTest.Row == -1) 
+			// A click on the column header re-sorts by that column, then flips the direction for
+			// the next click.
+			if (HitTest.Type == System.Windows.Forms.DataGrid.HitTestType.ColumnHeader) 
 			{
-				// Clicked on the header
+				// Clicked on the header; an upload may have left the range at its record count.
+				uploadProgressBar.Maximum = 100;
 				uploadProgressBar.Value = 0;
 				DisplayData(HitTest.Column);
 				SortAsc = !SortAsc;				// Invert sort order for next time
@@ -786,9 +790,10 @@ namespace MISSync.UIBits
 			if (altaNixData == null) altaNixData = new Attendance.ImportFile("", Attendance.DinerTypes.NotSet);
 			if (misData == null) misData = new Attendance.ImportFile("", Attendance.DinerTypes.NotSet);
 
-			// The merge result is rebuilt from both imports on every redraw. Grid edits held only
-			// in the old mergedData are replaced by the imported values.
-			mergedData = Attendance.Merge.MergeLists(altaNixData.ImportedRecords, misData.ImportedRecords, ref Errors);
+			// The merge result is rebuilt from both imports on every redraw except a re-sort, which
+			// keeps the grid edits held in mergedData.
+			if (sortByColumnNumber == -1)
+				mergedData = Attendance.Merge.MergeLists(altaNixData.ImportedRecords, misData.ImportedRecords, ref Errors);
 
 			foreach (string Error in Errors)
 			{
@@ -1073,6 +1078,7 @@ namespace MISSync.UIBits
 			misData = null;
 			altaNixData = null;
 			mergedData = new ArrayList();
+			originalData = null;
 
 			getPpButton.Enabled = true;
 			getSimsButtom.Enabled = simsEnabled;
