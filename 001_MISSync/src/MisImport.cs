@@ -1053,7 +1053,7 @@ namespace MISSync
 
 		private void UpdateGridReadOnly(bool readOnly)
 		{
-			if (resultsDataGrid.InvokeRequired)
+			if (this.InvokeRequired)
 			{
 				GridReadOnlyUpdater gr = new GridReadOnlyUpdater(UpdateGridReadOnly);
 				this.Invoke(gr, new object[]{readOnly});

@@ -386,6 +386,7 @@ namespace MISSync
 				{
 					SelectWorkSheet sws = new SelectWorkSheet(fileNameTextBox.Text);
 					sws.ShowDialog(this);
+					// Nothing is imported unless a sheet is read below.
 					myOthers = new Import();
 
 					// SheetName stays empty when the workbook has no sheets, so nothing is
