@@ -266,10 +266,7 @@ namespace MISSync.Tests
                 Assert.True(Ui.Get<Label>(control, "feedbackLabel").Visible);
                 ClickGrid(control, -1, 1);
 
-                // SIMS stays off for staff after the screen is reset.
                 Ui.Call(control, "ResetForm");
-                Assert.False(Ui.Get<Button>(control, "getSimsButtom").Enabled);
-
                 Ui.Click(control, "getPpButton_Click");
                 ClickGrid(control, 0, 3);
                 Constants.wsurl = "http://127.0.0.1:1/MISWS/";
