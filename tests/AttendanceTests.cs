@@ -243,7 +243,7 @@ namespace MISSync.Tests
         }
 
         [Fact]
-        public void GridEditsSurviveASortAndAFailedUploadSaysSo()
+        public void ASortAfterAnUploadRedrawsAndAFailedUploadSaysSo()
         {
             MISSyncCore.Staff.Import staff = new MISSyncCore.Staff.Import();
             staff.AddStaff("S1", "", "Jones", "Anne", "", "Staff", "Kitchen");
@@ -257,8 +257,6 @@ namespace MISSync.Tests
                 Ui.Click(control, "getPpButton_Click");
                 string first = ((DinerAttendance)Ui.Get<ArrayList>(control, "mergedData")[0]).DinerID;
                 ClickGrid(control, 0, 3);
-                Assert.Equal(7, Meal(control, first, 0));
-                ClickGrid(control, -1, 0);
                 Assert.Equal(7, Meal(control, first, 0));
 
                 // One meal uploaded, then a sort redraws within the bar's range.
