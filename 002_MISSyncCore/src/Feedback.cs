@@ -88,13 +88,13 @@ namespace MISSyncCore
             //if the text given is a heading make it bold
             if (heading)
             {
-                // add the text to the collection of rtf texts and escape the slashes and braces so that they appear in the rtf output
-                rtfText = rtfText +@"\b " + text.Replace(@"\", @"\\").Replace("{", @"\{").Replace("}", @"\}")+ @"\b0\par" +"\n";
+                // add the text to the collection of rtf texts, escaped so that it appears as written
+                rtfText = rtfText +@"\b " + EscapeRtf(text)+ @"\b0\par" +"\n";
             }
             else
             {
-                //add the text to the collection of rtf texts and escape the slashes and braces so that they appear in the rtf output
-                rtfText = rtfText + text.Replace(@"\",@"\\").Replace("{", @"\{").Replace("}", @"\}")+@"\par"+"\n";
+                //add the text to the collection of rtf texts, escaped so that it appears as written
+                rtfText = rtfText + EscapeRtf(text)+@"\par"+"\n";
             }
 
         }
@@ -106,6 +106,15 @@ namespace MISSyncCore
         public void AddText(string text)
         {
             AddText(text, false );
+        }
+
+        /// <summary>
+        /// Backslashes and braces are RTF control characters, so each is escaped to appear as
+        /// written.
+        /// </summary>
+        private static string EscapeRtf(string text)
+        {
+            return text.Replace(@"\", @"\\").Replace("{", @"\{").Replace("}", @"\}");
         }
 
         /// <summary>
@@ -195,7 +204,7 @@ namespace MISSyncCore
                 textAsRTF.Append(@"\b File Errors\b0\par"+"\n");
                 foreach (string error in fileLevelErrorsRTF)
                 {
-                    textAsRTF.Append (error.Replace(@"\",@"\\").Replace("{", @"\{").Replace("}", @"\}")+ @"\par"+"\n");
+                    textAsRTF.Append (EscapeRtf(error)+ @"\par"+"\n");
                 }
             }
             if (recordLevelErrorsRTF.Count > 0)
@@ -204,7 +213,7 @@ namespace MISSyncCore
                 textAsRTF.Append(@"\b Record Errors\b0\par"+"\n");
                 foreach (string error in recordLevelErrorsRTF)
                 {
-                    textAsRTF.Append( error.Replace(@"\",@"\\").Replace("{", @"\{").Replace("}", @"\}")+@"\par"+"\n");
+                    textAsRTF.Append( EscapeRtf(error)+@"\par"+"\n");
                 }
             }
             if (fileLevelWarningsRTF.Count > 0)
@@ -213,7 +222,7 @@ namespace MISSyncCore
                 textAsRTF.Append(@"\b File Warnings\b0\par"+"\n");
                 foreach (string error in fileLevelWarningsRTF)
                 {
-                    textAsRTF.Append (error.Replace(@"\",@"\\").Replace("{", @"\{").Replace("}", @"\}")+ @"\par"+"\n");
+                    textAsRTF.Append (EscapeRtf(error)+ @"\par"+"\n");
                 }
             }
             if (recordLevelWarningsRTF.Count > 0)
@@ -222,7 +231,7 @@ namespace MISSyncCore
                 textAsRTF.Append(@"\b Record Warnings\b0\par"+"\n");
                 foreach (string error in recordLevelWarningsRTF)
                 {
-                    textAsRTF.Append( error.Replace(@"\",@"\\").Replace("{", @"\{").Replace("}", @"\}")+@"\par"+"\n");
+                    textAsRTF.Append( EscapeRtf(error)+@"\par"+"\n");
                 }
             }
             this.rtfText = textAsRTF.ToString();
