@@ -40,7 +40,7 @@ namespace MISSync.Tests
         /// </summary>
         public static ArrayList ClickAnswering(object form, string handler, DialogResult answer)
         {
-            return ClickAnswering(form, handler, answer, () => false);
+            return ClickAnswering(form, handler, answer, null);
         }
 
         /// <summary>
@@ -70,19 +70,22 @@ namespace MISSync.Tests
                 };
                 timer.Start();
                 Click(form, handler);
-                System.DateTime until = System.DateTime.Now.AddSeconds(60);
-                while (busy() && System.DateTime.Now < until)
+                if (busy != null)
                 {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(20);
-                }
-                for (System.DateTime settled = System.DateTime.Now.AddMilliseconds(500); until > System.DateTime.Now && settled > System.DateTime.Now; )
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(20);
+                    System.DateTime until = System.DateTime.Now.AddSeconds(60);
+                    while (busy() && System.DateTime.Now < until)
+                        Pump();
+                    for (System.DateTime settled = System.DateTime.Now.AddMilliseconds(500); System.DateTime.Now < settled; )
+                        Pump();
                 }
             }
             return shown;
+        }
+
+        private static void Pump()
+        {
+            Application.DoEvents();
+            System.Threading.Thread.Sleep(20);
         }
     }
 }
